@@ -1,0 +1,21 @@
+using Arch.Core.Extensions;
+using BrivaRix.Components.Enemies.Intents;
+using BrivaRix.Utility;
+using Microsoft.Xna.Framework;
+
+namespace BrivaRix.Components.Enemies;
+
+public enum CrabLegState
+{
+  MovingFront,
+  MovingBack
+}
+public struct CrabLeg
+{
+  public Vector2 FootTarget;
+  public float Angle;
+  public CrabLegState State;
+  public bool Right;
+  public float LastDist2;
+
+}

@@ -1,0 +1,21 @@
+using Arch.Core;
+using Arch.Core.Extensions;
+using BrivaRix.Archetype.Enemies;
+using BrivaRix.Components.Hitpoints;
+using BrivaRix.Components.Player;
+using BrivaRix.Components.Rendering;
+using BrivaRix.Components.Time;
+using BrivaRix.Systems;
+using BrivaRix.Systems.Particles;
+using Microsoft.Xna.Framework;
+
+namespace BrivaRix.Components.Enemies.Intents;
+
+public struct IntermediateLevelIntent
+{
+    public AttackIntent AttackIntent;
+    public JumpIntent JumpIntent;
+    public WalkIntent WalkIntent;
+    public RollIntent RollIntent;
+    public DigIntent DigIntent;
+}

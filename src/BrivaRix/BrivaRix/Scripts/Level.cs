@@ -1,0 +1,7 @@
+using System;
+namespace BrivaRix.Scripts;
+public class Level
+{
+    public int Index;
+    public List<Wave> Waves;
+}

@@ -1,0 +1,12 @@
+namespace BrivaRix.Components
+{
+    public struct ElectricArcCube
+    {
+        public int Id;
+
+        public ElectricArcCube(int id)
+        {
+            Id = id;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace BrivaRix.Components.Time
+{
+    public struct TimeOfDeath
+    {
+        public int DeadAt;
+
+        public TimeOfDeath(int d)
+        {
+            DeadAt = d;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace BrivaRix.Upgrade;
+
+public class PlayerHealthUpgrade : BaseUpgrade, IUnlockable, Loadable
+{
+    public string Key => "PlayerHealthUpgrade";
+
+    public override bool Repeatable => true;
+
+    public string Description => $"Increases health of your character by {INCREASE} hitpoints.";
+
+    const int INCREASE = 20;
+
+    public void Unlock(Stats stats)
+    {
+        stats.PlayerSettings.Health += INCREASE;
+    }
+    
+    public override void LoadContent(ContentManager cm)
+    {
+        _sprite = cm.Load<Texture2D>("GeonBit.UI/themes/holdatbay/UI/heart");
+    }
+}

@@ -1,0 +1,17 @@
+using Arch.Core;
+
+namespace BrivaRix.Systems;
+
+public static class EntityExtension
+{
+    public static bool TryAdd<T>(this Entity e, T component)
+    {
+        if (!e.Has<T>())
+        {
+            e.Add(component);
+            return true;
+        }
+        return false;
+    }
+
+}

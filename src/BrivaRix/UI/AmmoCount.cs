@@ -1,0 +1,33 @@
+using BrivaRix.Components;
+using BrivaRix.Components.Init;
+using BrivaRix.Components.Inventory;
+using BrivaRix.Components.Time;
+using GeonBit.UI;
+using GeonBit.UI.Entities;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace BrivaRix.UI;
+
+public class AmmoCount: Entity
+{
+    private Systems.WorldProvider _wp;
+    private Texture2D _ammoSprite;
+    public int Count { get; set; }
+    public Image AmmoIcon;
+    public Label AmmoLabel;
+    
+    
+
+    public override void Update(ref Entity targetEntity, ref Entity dragTargetEntity, ref bool wasEventHandled, Point scrollVal)
+    {
+        var size = CalcActualSizeInPixels(Size);
+        AmmoIcon.Size = new Vector2(size.Y, size.Y);
+        AmmoLabel.Offset = new Vector2(1.2f * size.Y, 0);
+        AmmoLabel.Text = Count.ToString();
+        
+        wasEventHandled = false;
+        base.Update(ref targetEntity, ref dragTargetEntity, ref wasEventHandled, scrollVal);
+    }
+}

@@ -1,0 +1,43 @@
+using BrivaRix.Components.Time;
+using GeonBit.UI.Entities;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace BrivaRix.UI;
+
+public class CooldownOverlay: Entity
+{
+    public int BorderWidth;
+    public Cooldown? Cooldown;
+
+    public CooldownOverlay(Vector2 Size, Anchor Anchor, Cooldown? Cooldown = null)
+    {
+        this.Anchor = Anchor;
+        FillColor = new Color(128, 128, 128, 128);
+        this.Size = Size;
+        this.Cooldown = Cooldown;
+    }
+
+    protected override void DrawEntity(SpriteBatch spriteBatch, DrawPhase phase)
+    {
+        if (Cooldown == null)
+        {
+            return;
+        }
+        
+        if (!Cooldown.Value.Ready())
+        {
+            var dest = CalcDestRect();
+
+            float pctInCooldown = (float)Cooldown.Value.TimeRemaining / (float)Cooldown.Value.TimeTotal;
+
+            int widthCoord = (int) (dest.Height * pctInCooldown);
+            
+            int top = dest.Height - widthCoord;
+
+            Rectangle rect = new Rectangle(dest.X, dest.Y + top, dest.Width, widthCoord);
+
+            spriteBatch.Draw(GeonBit.UI.Resources.Instance.WhiteTexture, rect, FillColor);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using BrivaRix.Components.Rendering;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace BrivaRix.Components;
+
+public struct Line
+{
+    public Vector2 Start;
+    public Vector2 End;
+    public float Thickness;
+}

@@ -1,0 +1,7 @@
+namespace BrivaRix.Components;
+
+public enum ProjectileType
+{
+    Gustav,
+    Bullet
+}

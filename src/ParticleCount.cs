@@ -1,0 +1,8 @@
+namespace BrivaRix;
+
+public enum ParticleCount
+{
+    Low,
+    Medium,
+    High,
+}

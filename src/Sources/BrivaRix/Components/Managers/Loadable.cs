@@ -1,0 +1,11 @@
+namespace BrivaRix
+{
+    using Microsoft.Xna.Framework.Content;
+
+    public interface Loadable
+    {
+        void LoadContent(ContentManager cm)
+        {
+        }
+    }
+}
