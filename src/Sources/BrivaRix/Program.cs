@@ -12,8 +12,6 @@ using BrivaRix.Components.Effects;
 using GeonBit.UI;
 using Microsoft.Xna.Framework.Graphics;
 using GeonBit.UI.Entities;
-using GeonBit.UI.DataTypes;
-using GeonBit.UI.Entities.TextValidators;
 using Microsoft.Xna.Framework.Input;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Scripts;

@@ -2,7 +2,6 @@ using System.Numerics;
 using BrivaRix.Components.Hitpoints;
 using BrivaRix.Systems;
 using GeonBit.UI.Entities;
-using GeonBit.UI.GuiHelpers._9SliceLoader;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Xna.Framework;
 using Vector2 = Microsoft.Xna.Framework.Vector2;
