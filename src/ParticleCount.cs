@@ -1,4 +1,4 @@
-namespace BrivaRix;
+namespace BrivaRix.Settings;
 
 public enum ParticleCount
 {

@@ -20,4 +20,5 @@ public enum EnemyArchetypeType
     Splitter,
     GiorgoLaBomba,
     Seahorse,
+    EvlalixLaBomba = GiorgoLaBomba,
 }

@@ -5,6 +5,7 @@ using Arch.Core;
 using Arch.Core.Extensions;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Xna.Framework.Graphics;
+using BrivaRix.Inventory;
 
 namespace BrivaRix;
 

@@ -3,5 +3,6 @@ namespace BrivaRix.Components;
 public enum ProjectileType
 {
     Gustav,
-    Bullet
+    Bullet,
+    Granade
 }

@@ -1,8 +1,8 @@
 namespace BrivaRix.Components
 {
-    public class FloorTypeHelper
+    public static class FloorTypeHelper
     {
-        public static bool IsBuildable(FloorType type)
+        public static bool IsBuildable(this FloorType type)
         {
             switch (type)
             {
@@ -19,7 +19,7 @@ namespace BrivaRix.Components
             }
         }
 
-        public static bool IsWalkable(FloorType type, bool isEnemy = false)
+        public static bool IsWalkable(this FloorType type, bool isEnemy = false)
         {
             return IsBuildable(type) || (isEnemy && type == FloorType.EnemySpawn);
         }

@@ -14,4 +14,8 @@ public static class EntityExtension
         return false;
     }
 
+    public static void Query<T0, T1>(this QueryDescription q, World world, ForEachWithEntity<T0, T1> f)
+    {
+        world.Query(in q, f);
+    }
 }

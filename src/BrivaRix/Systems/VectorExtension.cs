@@ -29,4 +29,9 @@ public static class VectorExtension
     {
         return new(v.X, v.Z);
     }
+
+    public static float Deg(this float d)
+    {
+        return Microsoft.Xna.Framework.MathHelper.ToRadians(d);
+    }
 }

@@ -9,4 +9,11 @@ public struct Line
     public Vector2 Start;
     public Vector2 End;
     public float Thickness;
+
+    public Line(Vector2 start, Vector2 end, float thickness)
+    {
+        Start = start;
+        End = end;
+        Thickness = thickness;
+    }
 }

@@ -6,7 +6,7 @@ namespace BrivaRix.Components.Hitpoints;
 
 public enum SplashDamageType
 {
-    Normal, SlimeNade, TentacleNest
+    Normal, SlimeNade, TentacleNest, Grenade
 }
 public struct SplashDamage
 {

@@ -6,7 +6,7 @@ using BrivaRix.Systems;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using BrivaRix.Inventory.InventoryActionConfiguration;
+using static BrivaRix.Inventory.InventoryActionConfiguration;
 using Arch.Buffer;
 using Arch.Core.Extensions;
 using Arch.Core;

@@ -2,7 +2,7 @@ using BrivaRix.Components;
 using BrivaRix.Components.Hitpoints;
 using BrivaRix.Components.Time;
 using BrivaRix.Components.Weapons;
-using BrivaRix.Inventory.InventoryActionConfiguration;
+using static BrivaRix.Inventory.InventoryActionConfiguration;
 using BrivaRix.Systems;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

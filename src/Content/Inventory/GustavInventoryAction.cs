@@ -2,7 +2,7 @@ using BrivaRix.Components;
 using BrivaRix.Components.Hitpoints;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Time;
-using BrivaRix.Inventory.InventoryActionConfiguration;
+using static BrivaRix.Inventory.InventoryActionConfiguration;
 using BrivaRix.Systems;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Xna.Framework.Content;

@@ -2,7 +2,7 @@ using Arch.Core;
 using BrivaRix.Components;
 using BrivaRix.Components.Hitpoints;
 using BrivaRix.Components.Time;
-using BrivaRix.Inventory.InventoryActionConfiguration;
+using static BrivaRix.Inventory.InventoryActionConfiguration;
 using BrivaRix.Systems;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,7 +1,7 @@
 using BrivaRix.Components;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Time;
-using BrivaRix.Inventory.InventoryActionConfiguration;
+using static BrivaRix.Inventory.InventoryActionConfiguration;
 using BrivaRix.Systems;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,0 +1,8 @@
+namespace BrivaRix.Inventory;
+
+public enum InventoryActionType
+{
+    Attack,
+    Build,
+    Equipment,
+}

@@ -1,0 +1,10 @@
+using Microsoft.Xna.Framework;
+
+namespace BrivaRix.Components
+{
+    public struct FlameThrower
+    {
+        public Vector3 Target;
+        public int RemainingFiringMillis;
+    }
+}

@@ -1,0 +1,6 @@
+namespace BrivaRix.Components.Hitpoints
+{
+    public struct Dead
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace BrivaRix.Components.Info
+{
+    public struct PositionIndicator
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrivaRix.Components.Rendering
+{
+    public struct MeshId
+    {
+        public int Id;
+    }
+}

@@ -1,0 +1,8 @@
+namespace BrivaRix.Components.Rendering
+{
+    public enum NamedAnimation
+    {
+        AttackerWalking,
+        FlameTurret,
+    }
+}

@@ -1,0 +1,10 @@
+namespace BrivaRix.Components.Rendering
+{
+    public struct DoNotCastShadow
+    {
+    }
+
+    public struct Transparent
+    {
+    }
+}

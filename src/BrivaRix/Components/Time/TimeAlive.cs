@@ -1,0 +1,7 @@
+namespace BrivaRix.Components.Time
+{
+    public struct TimeAlive
+    {
+        public int Millis;
+    }
+}

@@ -1,0 +1,9 @@
+namespace BrivaRix.Upgrade;
+
+public enum UnlockableRarity
+{
+    Basic,
+    Rare,
+    Epic,
+    Legendary,
+}
