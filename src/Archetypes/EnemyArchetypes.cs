@@ -3,12 +3,10 @@ using BrivaRix.Components.Enemies;
 using BrivaRix.Components.Enemies.Intents;
 using BrivaRix.Components.FSM;
 using BrivaRix.Components.Hitpoints;
-using BrivaRix.Components.Intents.Directions;
 using BrivaRix.Components.Physics;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Time;
 using BrivaRix.Systems;
-using BrivaRix.Utility;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 

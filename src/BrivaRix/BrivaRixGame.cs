@@ -20,7 +20,6 @@ using BrivaRix.Systems.Turrets;
 using BrivaRix.Systems.Weapons;
 using BrivaRix.UI;
 using BrivaRix.Upgrade;
-using Brivarix.Systems;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Configuration.Json;
 using Microsoft.Xna.Framework;

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using BrivaRix.Systems;
 using RenderTarget2D = Microsoft.Xna.Framework.Graphics.RenderTarget2D;
 using SpriteFont = Microsoft.Xna.Framework.Graphics.SpriteFont;
-using BrivaRix.Components.Util;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Physics;
 

@@ -1,14 +1,11 @@
 using Arch.Core;
 using BrivaRix.Archetype;
-using BrivaRix.Components.Intents;
-using BrivaRix.Components.Intents.Directions;
 using BrivaRix.Components.Physics;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Time;
 using BrivaRix.Systems;
 using Microsoft.Xna.Framework;
 using BrivaRix.Components.Hitpoints;
-using BrivaRix.MapEvents;
 
 namespace BrivaRix.Components;
 

@@ -1,7 +1,6 @@
 using Arch.Core;
 using Arch.Core.Extensions;
 using BrivaRix.Components;
-using BrivaRix.QueryDescriptions;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 

@@ -1,6 +1,5 @@
 using Arch.Core.Extensions;
 using BrivaRix.Components.Enemies.Intents;
-using BrivaRix.Utility;
 using Microsoft.Xna.Framework;
 
 namespace BrivaRix.Components.Enemies;

@@ -1,10 +1,8 @@
 using System;
 using Arch.Core;
 using BrivaRix.Archetype;
-using BrivaRix.Archetype.Enemies;
 using BrivaRix.Components.Enemies.Intents;
 using BrivaRix.Components.Hitpoints;
-using BrivaRix.Components.Intents.Directions;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Time;
 using BrivaRix.Systems;

@@ -8,7 +8,6 @@ using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Time;
 using BrivaRix.Components.Weapons;
 using BrivaRix.Systems;
-using BrivaRix.Utility;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 

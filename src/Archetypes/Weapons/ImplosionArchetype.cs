@@ -1,5 +1,4 @@
 using Arch.Core;
-using BrivaRix.MapEvents;
 using BrivaRix.Components.Time;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -8,7 +7,6 @@ using BrivaRix.Components.Physics;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Weapons;
 using BrivaRix.Components;
-using BrivaRix.Components.Dropping;
 
 namespace BrivaRix.Archetype.Weapons;
 

@@ -4,13 +4,10 @@ using Arch.Core.Extensions;
 using BrivaRix.Components;
 using BrivaRix.Components.Hitpoints;
 using BrivaRix.Components.Info;
-using BrivaRix.Components.Intents;
-using BrivaRix.Components.Intents.Directions;
 using BrivaRix.Components.Physics;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Time;
 using BrivaRix.Systems;
-using BrivaRix.Utility;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 

@@ -9,15 +9,10 @@ using Microsoft.Xna.Framework;
 using System;
 using System.Collections.Generic;
 using Arch.Buffer;
-using BrivaRix.Components.Bundles;
-using BrivaRix.Components.Intents;
 using BrivaRix.Components.Physics;
-using BrivaRix.Components.Questions;
 using BrivaRix.Systems;
 using BrivaRix.Components.Enemies;
 using BrivaRix.Components.Enemies.Intents;
-using BrivaRix.Components.Factions;
-using BrivaRix.Components.Skeletal;
 using Microsoft.Extensions.Configuration;
 
 namespace BrivaRix.Archetype

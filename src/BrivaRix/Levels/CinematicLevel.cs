@@ -1,16 +1,12 @@
 using Arch.Core;
 using Arch.Core.Extensions;
 using BrivaRix.Components;
-using BrivaRix.Components.Cinematic;
 using BrivaRix.Components.Enemies;
-using BrivaRix.Components.Extension;
 using BrivaRix.Components.Hitpoints;
-using BrivaRix.Components.Particles;
 using BrivaRix.Components.Physics;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Time;
 using BrivaRix.Components.Turrets;
-using BrivaRix.Components.Vfx;
 using BrivaRix.Components.Weapons;
 using BrivaRix.Scripts;
 using BrivaRix.Systems;

@@ -1,17 +1,12 @@
 using System;
 using Arch.Core;
 using BrivaRix.Components;
-using BrivaRix.Components.Explosives;
 using BrivaRix.Components.FSM;
 using BrivaRix.Components.Hitpoints;
-using BrivaRix.Components.Inventory;
 using BrivaRix.Components.Physics;
-using BrivaRix.Components.Player;
-using BrivaRix.Components.Player.Inventory;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Time;
 using BrivaRix.Components.Weapons;
-using BrivaRix.Components.Weapons.Dimensional;
 using BrivaRix.Systems;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

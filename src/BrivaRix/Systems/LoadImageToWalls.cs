@@ -10,7 +10,6 @@ using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using SixLabors.ImageSharp.Formats;
 using BrivaRix;
-using BrivaRix.Tools;
 
 namespace BrivaRix.Systems;
 

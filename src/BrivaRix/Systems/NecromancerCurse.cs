@@ -2,12 +2,10 @@ using Arch.Buffer;
 using Arch.Core;
 using Arch.Core.Extensions;
 using BrivaRix.Components;
-using BrivaRix.Components.Effects;
 using BrivaRix.Components.Hitpoints;
 using BrivaRix.Components.Physics;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Time;
-using BrivaRix.Systems.EffectBehaviors;
 using Microsoft.Xna.Framework;
 using System.Collections.Generic;
 

@@ -5,8 +5,6 @@ using Arch.Core.Extensions;
 using BrivaRix.Components;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Systems;
-using BrivaRix.Components.Graphics;
-using BrivaRix.Tools;
 using Microsoft.Extensions.Configuration;
 
 namespace BrivaRix.Systems;

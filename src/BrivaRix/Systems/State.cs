@@ -1,6 +1,5 @@
 using Arch.Core;
 using Microsoft.Extensions.Configuration;
-using BrivaRix.Tools;
 
 namespace BrivaRix.Systems;
 

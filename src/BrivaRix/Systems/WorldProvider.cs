@@ -1,7 +1,6 @@
 using Arch.Buffer;
 using Microsoft.Xna.Framework.Graphics;
 using BrivaRix.Archetype;
-using BrivaRix.Audio;
 using BrivaRix.Scripts;
 using BrivaRix.UI;
 using BrivaRix.Upgrade;

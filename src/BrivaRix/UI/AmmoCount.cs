@@ -1,6 +1,4 @@
 using BrivaRix.Components;
-using BrivaRix.Components.Init;
-using BrivaRix.Components.Inventory;
 using BrivaRix.Components.Time;
 using GeonBit.UI;
 using GeonBit.UI.Entities;

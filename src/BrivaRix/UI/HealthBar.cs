@@ -1,7 +1,5 @@
 using BrivaRix.Components;
 using BrivaRix.Components.Hitpoints;
-using BrivaRix.Components.Init;
-using BrivaRix.Components.Inventory;
 using BrivaRix.Components.Time;
 using GeonBit.UI;
 using GeonBit.UI.Entities;

@@ -1,5 +1,4 @@
 using BrivaRix.Components;
-using BrivaRix.Components.Level;
 using BrivaRix.Systems;
 using BrivaRix.Systems.Camera;
 using GeonBit.UI.Entities;

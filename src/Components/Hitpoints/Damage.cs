@@ -1,9 +1,7 @@
 using Arch.Core;
 using BrivaRix.Components.Enemies;
-using BrivaRix.Components.Projectiles;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Systems;
-using BrivaRix.Systems.Particles;
 using Microsoft.Xna.Framework;
 
 namespace BrivaRix.Components.Hitpoints;

@@ -1,5 +1,4 @@
 using System;
-using BrivaRix.Utility;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

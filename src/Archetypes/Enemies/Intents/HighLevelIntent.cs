@@ -1,11 +1,8 @@
 using Arch.Core;
-using BrivaRix.Archetype.Enemies;
 using BrivaRix.Components.Hitpoints;
-using BrivaRix.Components.Player;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Time;
 using BrivaRix.Systems;
-using BrivaRix.Systems.Particles;
 using Microsoft.Xna.Framework;
 
 namespace BrivaRix.Components.Enemies.Intents;

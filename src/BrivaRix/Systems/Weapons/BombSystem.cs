@@ -4,7 +4,6 @@ using Arch.Core.Extensions;
 using BrivaRix.Components;
 using BrivaRix.Components.Enemies;
 using BrivaRix.Components.Hitpoints;
-using BrivaRix.Components.Interaction;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Time;
 using BrivaRix.Systems;

@@ -1,6 +1,5 @@
 using Arch.Buffer;
 using Arch.Core;
-using BrivaRix.Components.HitBoxes;
 using BrivaRix.Components.Physics;
 using BrivaRix.Systems;
 using Microsoft.Xna.Framework;

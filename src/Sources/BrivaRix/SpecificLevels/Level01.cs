@@ -2,15 +2,11 @@ namespace BrivaRix;
 
 using Arch.Core;
 using BrivaRix.Archetype;
-using BrivaRix.Components.UI;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Systems;
 using Microsoft.Xna.Framework;
-using Utils;
 using Arch.Core.Extensions;
 using BrivaRix.Components;
-using BrivaRix.Components.Cameras;
-using BrivaRix.Components.Spawning;
 using BrivaRix.Scripts;
 
 

@@ -1,7 +1,5 @@
-using BrivaRix.Audio;
 using BrivaRix.Components;
 using BrivaRix.Components.Rendering;
-using BrivaRix.Extensions;
 using BrivaRix.Systems;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Xna.Framework;

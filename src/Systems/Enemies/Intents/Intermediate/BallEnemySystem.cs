@@ -4,7 +4,6 @@ using BrivaRix.Components;
 using BrivaRix.Components.Enemies;
 using BrivaRix.Components.Enemies.Intents;
 using BrivaRix.Components.Hitpoints;
-using BrivaRix.Systems.Enemies.Intents.Low;
 using Microsoft.Xna.Framework;
 using System;
 using GameTime = Microsoft.Xna.Framework.GameTime;

@@ -3,7 +3,6 @@ using Arch.Buffer;
 using Arch.Core;
 using Arch.Core.Extensions;
 using BrivaRix.Components;
-using BrivaRix.Components.CollisionTest;
 using BrivaRix.Components.Enemies;
 using BrivaRix.Components.Enemies.Intents;
 using BrivaRix.Components.FSM.Capabilities;
