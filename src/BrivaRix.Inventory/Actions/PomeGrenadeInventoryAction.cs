@@ -21,8 +21,8 @@ public class PomeGrenadeInventoryAction : InventoryAction, InventoryCooldown, Lo
     public NamedMesh CursorMesh { get; set; } = NamedMesh.AimCircle;
 
     public Color CursorColor { get; set; } = Color.Red;
-    private Time.Cooldown _actionCooldown;
-    Time.Cooldown InventoryCooldown.ActionCooldown => _actionCooldown;
+    private Cooldown _actionCooldown;
+    Cooldown InventoryCooldown.ActionCooldown => _actionCooldown;
 
     private Texture2D _sprite;
     public Texture2D Sprite => _sprite;
@@ -42,7 +42,7 @@ public class PomeGrenadeInventoryAction : InventoryAction, InventoryCooldown, Lo
 
     public void Initialize()
     {
-        _actionCooldown = new Time.Cooldown(_config.Cooldown);
+        _actionCooldown = new Cooldown(_config.Cooldown);
         _actionCooldown.Skip();
     }
 

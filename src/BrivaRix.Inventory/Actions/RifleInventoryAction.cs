@@ -9,7 +9,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace BrivaRix.Inventory;
-public class RifleInventoryAction : MainWeapon
+public class RifleInventoryAction : MainWeapon, Loadable, InventoryAction
 {
     private InventoryActionConfiguration.RifleActionConfiguration _config =>
     wp.StateManager.State.Stats.RifleActionConfiguration;
@@ -40,7 +40,7 @@ public class RifleInventoryAction : MainWeapon
     public void Initialize()
     {
         _inaccuracy = 0.05f;
-        _actionCooldown = new Time.Cooldown(Cooldown);
+        _actionCooldown = new Cooldown(Cooldown);
         _actionCooldown.Skip();
     }
 

@@ -15,8 +15,8 @@ public class ShockwaveInventoryAction : InventoryAction, InventoryCooldown
     private WorldProvider wp;
     private InventoryActionConfiguration.ShockwaveActionConfiguration Config;
 
-    private Time.Cooldown _actionCooldown;
-    Time.Cooldown InventoryCooldown.ActionCooldown => _actionCooldown;
+    private Cooldown _actionCooldown;
+    Cooldown InventoryCooldown.ActionCooldown => _actionCooldown;
 
     public InventoryActionType _type;
     public Texture2D Sprite => null;
@@ -39,7 +39,7 @@ public class ShockwaveInventoryAction : InventoryAction, InventoryCooldown
     public void Initialize()
     {
         Config = wp.Config.GetSection("InventoryActions").GetSection("ShockwaveAction").Get<InventoryActionConfiguration.ShockwaveActionConfiguration>();
-        _actionCooldown = new Time.Cooldown(Config.Cooldown);
+        _actionCooldown = new Cooldown(Config.Cooldown);
         _actionCooldown.Skip();
     }
 

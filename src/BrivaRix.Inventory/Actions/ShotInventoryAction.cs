@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace BrivaRix.Inventory;
-public class ShotInventoryAction : MainWeapon
+public class ShotInventoryAction : MainWeapon, Loadable, InventoryAction
 {
     private InventoryActionConfiguration.ShotActionConfiguration _config =>
         wp.StateManager.State.Stats.ShotActionConfiguration;
@@ -24,8 +24,6 @@ public class ShotInventoryAction : MainWeapon
     public override float Cooldown => _config.Cooldown;
     public override bool Available => _config.Available;
 
-    Cooldown InventoryCooldown.ActionCooldown => _actionCooldown;
-
     public ShotInventoryAction(WorldProvider wp)
     {
         this.wp = wp;
@@ -34,7 +32,7 @@ public class ShotInventoryAction : MainWeapon
 
     public void Initialize()
     {
-        _actionCooldown = new Time.Cooldown(Cooldown);
+        _actionCooldown = new Cooldown(Cooldown);
         _actionCooldown.Skip();
     }
 

@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace BrivaRix.Inventory;
-public class ShotgunInventoryAction : MainWeapon
+public class ShotgunInventoryAction : MainWeapon, Loadable, InventoryAction
 {
     private InventoryActionConfiguration.ShotgunActionConfiguration _config =>
     wp.StateManager.State.Stats.ShotgunActionConfiguration;
@@ -34,7 +34,7 @@ public class ShotgunInventoryAction : MainWeapon
     public void Initialize()
     {
         _inaccuracy = 0.5f / 2 * (float)System.Math.PI / 3; //Inaccuracy of the shotgun. its spread
-        _actionCooldown = new Time.Cooldown(Cooldown);
+        _actionCooldown = new Cooldown(Cooldown);
         _actionCooldown.Skip();
     }
 

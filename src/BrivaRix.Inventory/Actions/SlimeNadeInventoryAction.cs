@@ -17,7 +17,7 @@ public class SlimeNadeInventoryAction : InventoryAction, InventoryCooldown, Load
     private InventoryActionType _type;
     private InventoryActionConfiguration.SlimeNadeActionConfiguration _config =>
         wp.StateManager.State.Stats.SlimeNadeActionConfiguration;
-    private Time.Cooldown _actionCooldown;
+    private Cooldown _actionCooldown;
 
     private Texture2D _sprite;
 
@@ -42,11 +42,11 @@ public class SlimeNadeInventoryAction : InventoryAction, InventoryCooldown, Load
     }
     public void Initialize()
     {
-        _actionCooldown = new Time.Cooldown(_config.Cooldown);
+        _actionCooldown = new Cooldown(_config.Cooldown);
         _actionCooldown.Skip();
     }
 
-    Time.Cooldown InventoryCooldown.ActionCooldown => _actionCooldown;
+    Cooldown InventoryCooldown.ActionCooldown => _actionCooldown;
     public string Name()
     {
         return _config.ActionName;

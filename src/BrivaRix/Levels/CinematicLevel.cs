@@ -1550,13 +1550,13 @@ public class CinematicLevel : ILevel, Updateable
                     
                     case CinematicEventType.SpawnSplitter:
                     {
-                        wp.Archetype.Enemy.CreateSplitterEnemy(ev.Position);
+                        wp.Archetype.Enemy.CreateSplitterEnemy(ev.Position, 20, 2);
                         break;
                     }
                     
                     case CinematicEventType.SpawnGiorgioLaBomba:
                     {
-                        wp.Archetype.Enemy.CreateGiorgioLaBombaEnemy(ev.Position);
+                        wp.Archetype.Enemy.CreateGiorgioLaBombaEnemy(ev.Position, 40);
                         break;
                     }
                     

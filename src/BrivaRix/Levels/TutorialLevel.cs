@@ -338,7 +338,7 @@ namespace BrivaRix
             wp.Archetype.Misc.CreateCheckerboardFloor();
 
             wp.Archetype.Player.Create(new GridPosition(width / 2, height / 2));
-            wp.Archetype.Cursor.Create();
+            wp.Archetype.Cursor.Create(GridPosition.Zero);
             wp.FloorTiles.Clear();
             wp.StateManager.State.MapDimensions = new MapDimensions(width, height);
             for (int x = 0; x < width; x++)

@@ -4,6 +4,7 @@ using Arch.Persistence;
 using BrivaRix.Archetype;
 using BrivaRix.Components;
 using BrivaRix.Components.Enemies;
+using Hitpoints = BrivaRix.Components.Hitpoints;
 using BrivaRix.Scripts;
 using BrivaRix.Systems;
 using Microsoft.Extensions.Configuration;
@@ -314,7 +315,7 @@ namespace BrivaRix
         public List<GeonBit.UI.Entities.Entity> SpecificUI()
         {
             return [
-                new Brivarix.UI.RoundButtons(wp, this),
+                new UI.RoundButtons(wp, this),
                 new UI.WaveInfo(wp, this),
                 new UI.WaveStartCountdown(wp, this),
                 new UI.AfterWaveInfo(wp, this),

@@ -46,7 +46,7 @@ public class LevelLoader
                     FloorTile floorTile = new FloorTile(pixel.R, pixel.G, pixel.B);
                     quickLookup[new GridPosition(x, y)] = floorTile.Type;
 
-                    var tilePosition = new Transform(new(x, 0.1f, y))
+                    var tilePosition = new Transform(new Vector3(x, 0.1f, y))
                     {
                         Scale = Vector3.One * 0.5f
                     };

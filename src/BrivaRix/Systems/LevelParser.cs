@@ -88,7 +88,7 @@ public class LevelParser
 		);
 
 		cmd.Playback(wp.World, true);
-		wp.StateManager.State.MapDimensions = new BrivaRix.Tools.MapDimensions
+		wp.StateManager.State.MapDimensions = new MapDimensions
 		{
 			Width = 1,
 			Height = 1
@@ -126,7 +126,7 @@ public class LevelParser
 		var mapDimensions = wp.StateManager.State.MapDimensions;
 
 		// Union with the new map size, do not overwrite the old map size
-		mapDimensions.Unionize(new BrivaRix.Tools.MapDimensions {
+		mapDimensions.Unionize(new MapDimensions {
 			Width = mapWidth + 1,
 			Height = mapHeight + 1
 		});

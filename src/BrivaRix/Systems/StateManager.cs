@@ -65,7 +65,7 @@ public class StateManager
 
     public State State { get; set; }
 
-    public Inventory.Inventory CurrentInventory()
+    public Inventory CurrentInventory()
     {
         if(wp.ShowBuildInventory)
             return State.BuildInventory;
@@ -93,7 +93,7 @@ public class StateManager
     {
         if(State.UIState == UIState.Menu)
             return;
-        wp.LoadLevel(new Levels.MainMenuBackgroundLevel(wp));
+        wp.LoadLevel(new MainMenuBackgroundLevel(wp));
         State.UIState = UIState.Menu;
     }
     
@@ -105,7 +105,7 @@ public class StateManager
 
     public void AddInventoryAction(string key)
     {
-        Inventory.InventoryAction? action = null;
+        InventoryAction? action = null;
         if(wp.InventoryActions.Actions.ContainsKey(key))
             action = wp.InventoryActions.Actions[key];
         else if(wp.InventoryActions.Actions.ContainsKey(key+"InventoryAction"))
@@ -116,14 +116,14 @@ public class StateManager
         AddInventoryAction(action);
     }
     
-    public void AddInventoryAction(Inventory.InventoryAction action)
+    public void AddInventoryAction(InventoryAction action)
     {
         switch (action.Type())
         {
-            case Inventory.InventoryActionType.Attack:
+            case BrivaRix.Inventory.InventoryActionType.Attack:
                 State.AttackInventory.AddItem(action);
                 break;
-            case Inventory.InventoryActionType.Build:
+            case BrivaRix.Inventory.InventoryActionType.Build:
                 State.BuildInventory.AddItem(action);
                 break;
             default:

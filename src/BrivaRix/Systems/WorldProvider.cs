@@ -17,7 +17,7 @@ public class WorldProvider
     public World World;
     public bool IsActive;
     public Archetypes Archetype;
-    public Inventory.InventoryActions InventoryActions;
+    public BrivaRix.Inventory.InventoryActions InventoryActions;
     public Upgrades Upgrades;
 
     public ICamera Camera;
@@ -38,9 +38,9 @@ public class WorldProvider
     public MeshManager MeshManager;
     public Dictionary<Components.GridPosition, Components.FloorType> FloorTiles = new();
 
-    public SystemTimeMeasure<Systems.Drawing.Drawable> DrawSystems;
-    public SystemTimeMeasure<Systems.Updateable> UpdateSystems;
-    public SystemTimeMeasure<Systems.FastUpdateable> FastUpdateSystems;
+    public SystemTimeMeasure<Drawable> DrawSystems;
+    public SystemTimeMeasure<Updateable> UpdateSystems;
+    public SystemTimeMeasure<FastUpdateable> FastUpdateSystems;
     public ILevel Level;
     public List<ILevel> Levels;
     public Random Random;
@@ -185,7 +185,7 @@ public class WorldProvider
 
     public int NumberOfParticles(int maxNumber)
     {
-        if (Level is Levels.MainMenuBackgroundLevel)
+        if (Level is MainMenuBackgroundLevel)
             return (int)(maxNumber * 0.75f);
 
         var particleConfig = Config.GetValue<Settings.ParticleCount>("Game:ParticleCount");

@@ -84,7 +84,7 @@ public class DrawShadow : Drawable, Loadable
         wp.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, Color.Transparent, 1, 0);
 
         QueryDescription qd = new QueryDescription()
-            .WithAll<MeshId, ComputedTransform, ComputedScale, ComputedRotation>()
+            .WithAll<MeshId, ComputedTransform>()
             .WithNone<DoNotCastShadow>();
 
         wp.World.Query(in qd, (Entity en, ref MeshId mi, ref ComputedTransform tf) =>

@@ -149,7 +149,7 @@ public class TurretSystem : Updateable
                     wp.Archetype.Shot.CreateTenetShot(pos, gp2.ToVector3(), (int) (1000.0f * delay), stats.AttackStrength);
                 }
             }
-            world.Query(new QueryDescription()
+            world.Query<Enemy, Transform>(new QueryDescription()
                 .WithAll<Enemy, Transform>().WithNone<Dead>(), impressShot);
             
             // remove outdated data

@@ -65,7 +65,7 @@ public class BombSystem : Updateable {
 				new Color(255, 255, 0),
 				2,
 				14, 
-				ExplosionEffect.AirBurst,
+				1,
 				5, 
 				5000,
 				0.04f

@@ -14,6 +14,8 @@ public class Level01 : WaveLevel
 {
     private WorldProvider gv;
 
+    public Level01(WorldProvider wp) : base(wp) { gv = wp; }
+
     private List<Wave> waves;
     private int buildTime = 45;
     private int reward = 8;

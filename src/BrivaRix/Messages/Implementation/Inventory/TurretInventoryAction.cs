@@ -23,7 +23,7 @@ public class TurretInventoryAction : InventoryAction, InventoryLabel, Loadable
     public TurretInventoryAction(WorldProvider wp)
     {
         this.wp = wp;
-        this.Initialize();
+        ((InventoryAction)this).Initialize();
     }
             
     public Keys? Shortcut { get; set; }

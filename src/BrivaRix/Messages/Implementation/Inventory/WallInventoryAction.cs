@@ -23,7 +23,7 @@ public class WallInventoryAction : InventoryAction, InventoryLabel, Loadable
     public WallInventoryAction(WorldProvider wp)
     {
         this.wp = wp;
-        this.Initialize();
+        ((InventoryAction)this).Initialize();
     }
             
     public Keys? Shortcut { get; set; }

@@ -109,22 +109,22 @@ namespace BrivaRix.Systems.Enemies.Intents.Intermediate
                 .WithAll<Player, Transform>()
                 .WithNone<Dead>();
 
-            wp.World.Query(in qd, ExtractPlayerFromEntity);
+            wp.World.Query<Player, Transform>(in qd, ExtractPlayerFromEntity);
 
             qd = new QueryDescription()
                 .WithAll<BaseCore, Transform>()
                 .WithNone<Dead>();
-            wp.World.Query(in qd, ExtractPlayerCoreFromEntity);
+            wp.World.Query<BaseCore, Transform>(in qd, ExtractPlayerCoreFromEntity);
 
             qd = new QueryDescription()
                 .WithAll<TurretIntent, Transform>()
                 .WithNone<Dead>();
-            wp.World.Query(in qd, FindClosestTower);
+            wp.World.Query<TurretIntent, Transform>(in qd, FindClosestTower);
 
             qd = new QueryDescription()
                 .WithAll<Wall, Transform>()
                 .WithNone<Dead>();
-            wp.World.Query(in qd, GetClosestWallPosition);
+            wp.World.Query<Wall, Transform>(in qd, GetClosestWallPosition);
 
             var distancePlayerAndEnemy = Vector2.Distance(enemyPosition, playerPosition);
             var distanceCoreAndEnemy = Vector2.Distance(enemyPosition, corePosition);

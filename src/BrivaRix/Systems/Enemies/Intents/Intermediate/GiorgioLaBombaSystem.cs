@@ -86,7 +86,7 @@ namespace BrivaRix.Systems.Enemies.Intents.Intermediate
                     var qb = new QueryDescription()
                         .WithAll<Parent, MeshColor>();
 
-                    wp.World.Query(in qb, SetMeshColor);
+                    wp.World.Query<Parent, MeshColor>(in qb, SetMeshColor);
                 }
             }
             else

@@ -51,7 +51,7 @@ namespace BrivaRix.Systems.Enemies.Intents.Intermediate
                 .WithAll<Transform, GunEnemy>()
                 .WithNone<Dead>();
 
-            wp.World.Query(in queryDescription, ProcessEntity);
+            wp.World.Query<Components.Transform, GunEnemy>(in queryDescription, ProcessEntity);
         }
     }
 }

@@ -23,10 +23,10 @@ public class SplitterEnemySystem : Updateable
     {
         var pos = tf.Position;
 
-        if (hli.IntentType == HighLevelIntentType.NoIntent)
+        if (hli.IntentType == HighLevelIntentType.None)
             return;
 
-        entity.MeeleeAttack(wp, pos, ref hli, ref ili, attackDistance: 1.5f, gt);
+        entity.MeeleeAttack(wp, pos, ref hli, ref ili, range: 1.5f, gt);
 
         var ready = ili.AttackIntent.Ready;
 
