@@ -10,7 +10,7 @@ public class CooldownOverlay: Entity
     public int BorderWidth;
     public Cooldown? Cooldown;
 
-    public CooldownOverlay(Vector2 Size, Anchor Anchor, Cooldown? Cooldown = null)
+    public CooldownOverlay(Vector2 Size, Anchor Anchor = Anchor.Center, Cooldown? Cooldown = null)
     {
         this.Anchor = Anchor;
         FillColor = new Color(128, 128, 128, 128);

@@ -28,7 +28,7 @@ public class Menu : Entity
         Size = new Vector2(0f, 0f);
     }
 
-    public void Initialize(Entity[] menuItems)
+    public void Initialize(params Entity[] menuItems)
     {
         int windowHeight = _wp.Config.GetValue<int>("Game:WindowHeight");
         int windowWidth = _wp.Config.GetValue<int>("Game:WindowWidth");
@@ -72,7 +72,7 @@ public class Menu : Entity
             _itemsPanel.AddChild(menuItem);
         }
 
-        var backgroundPanel = new BackgroundPanel(alpha: 120);
+        var backgroundPanel = new BackgroundPanel(opacity: 120);
         Panel.AddChild(backgroundPanel);
         Panel.AddChild(_itemsPanel);
         backgroundPanel.SendToBack();
@@ -99,7 +99,7 @@ public class PauseMenu : Entity
                                         "UI/resumebutton/resumebutton",
                                         "UI/resumebutton/resumebutton_highlighted",
                                         "UI/resumebutton/resumebutton_down",
-                                        1f, enterSoundEffectEnum: SoundEffectEnum.ButtonEnter, pressedSoundEffectEnum: SoundEffectEnum.ButtonPressed, releasedSoundEffectEnum: SoundEffectEnum.ButtonReleased);
+                                        1f, enterSound: SoundEffectEnum.ButtonEnter, pressedSound: SoundEffectEnum.ButtonPressed, releasedSound: SoundEffectEnum.ButtonReleased);
         playButton.OnClick = (Entity) =>
         {
             _wp.StateManager.TogglePauseMenu();
@@ -109,7 +109,7 @@ public class PauseMenu : Entity
                                             "UI/mainmenubutton/mainmenubutton",
                                             "UI/mainmenubutton/mainmenubutton_highlighted",
                                             "UI/mainmenubutton/mainmenubutton_down",
-                                            1f, enterSoundEffectEnum: SoundEffectEnum.ButtonEnter, pressedSoundEffectEnum: SoundEffectEnum.ButtonPressed, releasedSoundEffectEnum: SoundEffectEnum.ButtonReleased);
+                                            1f, enterSound: SoundEffectEnum.ButtonEnter, pressedSound: SoundEffectEnum.ButtonPressed, releasedSound: SoundEffectEnum.ButtonReleased);
         mainMenuButton.OnClick = (Entity) =>
         {
             _wp.StateManager.GoToMainMenu();
@@ -119,7 +119,7 @@ public class PauseMenu : Entity
                                             "UI/mainmenubutton/mainmenubutton",
                                             "UI/mainmenubutton/mainmenubutton_highlighted",
                                             "UI/mainmenubutton/mainmenubutton_down",
-                                            1f, enterSoundEffectEnum: SoundEffectEnum.ButtonEnter, pressedSoundEffectEnum: SoundEffectEnum.ButtonPressed, releasedSoundEffectEnum: SoundEffectEnum.ButtonReleased);
+                                            1f, enterSound: SoundEffectEnum.ButtonEnter, pressedSound: SoundEffectEnum.ButtonPressed, releasedSound: SoundEffectEnum.ButtonReleased);
         controlsButton.Visible = false;
 
         Menu.Initialize([playButton, mainMenuButton, controlsButton]);
