@@ -1,16 +1,12 @@
 using Arch.Core;
 using Arch.Core.Extensions;
 using BrivaRix.Components;
-using BrivaRix.Components.Cinematic;
 using BrivaRix.Components.Enemies;
-using BrivaRix.Components.Extension;
 using BrivaRix.Components.Hitpoints;
-using BrivaRix.Components.Particles;
 using BrivaRix.Components.Physics;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Time;
 using BrivaRix.Components.Turrets;
-using BrivaRix.Components.Vfx;
 using BrivaRix.Components.Weapons;
 using BrivaRix.Scripts;
 using BrivaRix.Systems;
@@ -1554,13 +1550,13 @@ public class CinematicLevel : ILevel, Updateable
                     
                     case CinematicEventType.SpawnSplitter:
                     {
-                        wp.Archetype.Enemy.CreateSplitterEnemy(ev.Position);
+                        wp.Archetype.Enemy.CreateSplitterEnemy(ev.Position, 20, 2);
                         break;
                     }
                     
                     case CinematicEventType.SpawnGiorgioLaBomba:
                     {
-                        wp.Archetype.Enemy.CreateGiorgioLaBombaEnemy(ev.Position);
+                        wp.Archetype.Enemy.CreateGiorgioLaBombaEnemy(ev.Position, 40);
                         break;
                     }
                     

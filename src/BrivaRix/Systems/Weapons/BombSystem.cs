@@ -4,7 +4,6 @@ using Arch.Core.Extensions;
 using BrivaRix.Components;
 using BrivaRix.Components.Enemies;
 using BrivaRix.Components.Hitpoints;
-using BrivaRix.Components.Interaction;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Time;
 using BrivaRix.Systems;
@@ -66,7 +65,7 @@ public class BombSystem : Updateable {
 				new Color(255, 255, 0),
 				2,
 				14, 
-				ExplosionEffect.AirBurst,
+				1,
 				5, 
 				5000,
 				0.04f
