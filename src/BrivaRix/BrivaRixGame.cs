@@ -164,7 +164,6 @@ namespace BrivaRix
 			AddSystem(new TimeToDieSystem(worldProvider));
 			AddSystem(new VoxelExplosion(worldProvider));
 			AddSystem(new InventorySystem(worldProvider));
-			AddSystem(new SelectionSystem(worldProvider));
 			AddSystem(new CloudSystem(worldProvider));
 			AddSystem(new GameOverSystem(worldProvider));
 			AddSystem(new PomegrenadeSystem(worldProvider));
