@@ -17,6 +17,21 @@ public class AmmoCount: Entity
     public int Count { get; set; }
     public Image AmmoIcon;
     public Label AmmoLabel;
+
+    public AmmoCount(Systems.WorldProvider wp, Vector2 size, Anchor anchor) : base(size, anchor, null)
+    {
+        _wp = wp;
+        Padding = Vector2.Zero;
+
+        AmmoIcon = new Image("UI/ammo/ammo", null, ImageDrawMode.Stretch, Anchor.TopLeft, Vector2.Zero);
+        AddChild(AmmoIcon);
+
+        AmmoLabel = new Label("", Anchor.TopLeft);
+        AmmoLabel.FillColor = Color.White;
+        AmmoLabel.OutlineColor = Color.Black;
+        AmmoLabel.OutlineWidth = 1;
+        AddChild(AmmoLabel);
+    }
     
     
 

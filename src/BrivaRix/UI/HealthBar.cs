@@ -17,6 +17,24 @@ public class HealthBar: Entity
     private Texture2D _heartSprite;
     public Image HealthIcon;
     public Label HealthLabel;
+
+    public HealthBar(Systems.WorldProvider wp, Vector2 size) : base(size, Anchor.Auto, null)
+    {
+        _wp = wp;
+        Padding = Vector2.Zero;
+        _heartSprite = _wp.Content.Load<Texture2D>("GeonBit.UI/themes/holdatbay/UI/heart");
+
+        HealthIcon = new Image();
+        HealthIcon.Texture = _heartSprite;
+        HealthIcon.Anchor = Anchor.TopLeft;
+        AddChild(HealthIcon);
+
+        HealthLabel = new Label("", Anchor.TopLeft);
+        HealthLabel.FillColor = Color.White;
+        HealthLabel.OutlineColor = Color.Black;
+        HealthLabel.OutlineWidth = 1;
+        AddChild(HealthLabel);
+    }
     
     public override void Update(ref Entity targetEntity, ref Entity dragTargetEntity, ref bool wasEventHandled, Point scrollVal)
     {
