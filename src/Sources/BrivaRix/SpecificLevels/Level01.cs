@@ -2,21 +2,19 @@ namespace BrivaRix;
 
 using Arch.Core;
 using BrivaRix.Archetype;
-using BrivaRix.Components.UI;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Systems;
 using Microsoft.Xna.Framework;
-using Utils;
 using Arch.Core.Extensions;
 using BrivaRix.Components;
-using BrivaRix.Components.Cameras;
-using BrivaRix.Components.Spawning;
 using BrivaRix.Scripts;
 
 
 public class Level01 : WaveLevel
 {
     private WorldProvider gv;
+
+    public Level01(WorldProvider wp) : base(wp) { gv = wp; }
 
     private List<Wave> waves;
     private int buildTime = 45;

@@ -1,7 +1,5 @@
-using BrivaRix.Audio;
 using BrivaRix.Components;
 using BrivaRix.Components.Rendering;
-using BrivaRix.Extensions;
 using BrivaRix.Systems;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Xna.Framework;
@@ -25,7 +23,7 @@ public class TurretInventoryAction : InventoryAction, InventoryLabel, Loadable
     public TurretInventoryAction(WorldProvider wp)
     {
         this.wp = wp;
-        this.Initialize();
+        ((InventoryAction)this).Initialize();
     }
             
     public Keys? Shortcut { get; set; }
