@@ -21,7 +21,11 @@ public class AmmoCount: Entity
         _wp = wp;
         Padding = Vector2.Zero;
 
-        AmmoIcon = new Image("UI/ammo/ammo", null, ImageDrawMode.Stretch, Anchor.TopLeft, Vector2.Zero);
+        _ammoSprite = _wp.Content.Load<Texture2D>("UI/ammo/ammo");
+
+        AmmoIcon = new Image();
+        AmmoIcon.Texture = _ammoSprite;
+        AmmoIcon.Anchor = Anchor.TopLeft;
         AddChild(AmmoIcon);
 
         AmmoLabel = new Label("", Anchor.TopLeft);
