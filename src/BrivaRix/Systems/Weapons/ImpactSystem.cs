@@ -2,7 +2,6 @@ using Arch.Buffer;
 using Arch.Core;
 using Arch.Core.Extensions;
 using BrivaRix.Components;
-using BrivaRix.Components.Physics;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Time;
 using Microsoft.Xna.Framework;
@@ -10,7 +9,7 @@ using Microsoft.Xna.Framework;
 namespace BrivaRix.Systems.Weapons;
 
 /// <summary>
-/// Applies the GameEffect of an impacting projectile once it has landed and come to rest.
+/// Applies the GameEffect of an impacting projectile once it has landed.
 /// A slime effect leaves a splatter on the ground for the rest of the projectile's life.
 /// </summary>
 public class ImpactSystem : Updateable
@@ -28,10 +27,10 @@ public class ImpactSystem : Updateable
     public void Update(GameTime gt)
     {
         splats.Clear();
-        var query = new QueryDescription().WithAll<Impact, GameEffect, Transform, Inertia, TimeAlive, TimeOfDeath>();
-        wp.World.Query(in query, (Entity entity, ref Impact im, ref GameEffect ge, ref Transform tf, ref Inertia i, ref TimeAlive ta, ref TimeOfDeath tod) =>
+        var query = new QueryDescription().WithAll<Impact, GameEffect, Transform, TimeAlive, TimeOfDeath>();
+        wp.World.Query(in query, (Entity entity, ref Impact im, ref GameEffect ge, ref Transform tf, ref TimeAlive ta, ref TimeOfDeath tod) =>
         {
-            if (tf.Position.Y > 0 || i.Velocity != Vector3.Zero)
+            if (tf.Position.Y > 0)
                 return;
 
             if (ge.Type == EffectType.Slime)
