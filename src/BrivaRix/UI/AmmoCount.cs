@@ -15,6 +15,25 @@ public class AmmoCount: Entity
     public int Count { get; set; }
     public Image AmmoIcon;
     public Label AmmoLabel;
+
+    public AmmoCount(Systems.WorldProvider wp, Vector2 size, Anchor anchor) : base(size, anchor, null)
+    {
+        _wp = wp;
+        Padding = Vector2.Zero;
+
+        _ammoSprite = _wp.Content.Load<Texture2D>("UI/ammo/ammo");
+
+        AmmoIcon = new Image();
+        AmmoIcon.Texture = _ammoSprite;
+        AmmoIcon.Anchor = Anchor.TopLeft;
+        AddChild(AmmoIcon);
+
+        AmmoLabel = new Label("", Anchor.TopLeft);
+        AmmoLabel.FillColor = Color.White;
+        AmmoLabel.OutlineColor = Color.Black;
+        AmmoLabel.OutlineWidth = 1;
+        AddChild(AmmoLabel);
+    }
     
     
 
