@@ -1,0 +1,64 @@
+using System.Reflection;
+using BrivaRix.Systems;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace BrivaRix.Tests;
+
+/// <summary>
+/// One running game for the whole test run (MonoGame allows one window per process). It starts in a
+/// fresh folder holding what the game's build puts in its output (defaults file and Content), as a user's
+/// first start does, and records what the game prints.
+/// </summary>
+public sealed class GameFixture : IDisposable
+{
+    public readonly BrivaRixGame Game;
+    public readonly WorldProvider Wp;
+    public readonly StringWriter Output = new();
+    public readonly string Folder;
+
+    public GameFixture()
+    {
+        string gameOutput = Path.GetDirectoryName(typeof(BrivaRixGame).Assembly.Location)!;
+        string[] configuration = AppContext.BaseDirectory.TrimEnd('/').Split('/')[^2..];
+        string built = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../src/bin", configuration[0], configuration[1]));
+        if (Directory.Exists(Path.Combine(built, "Content")))
+            gameOutput = built;
+
+        Folder = Directory.CreateTempSubdirectory("brivarix").FullName;
+        File.Copy(Path.Combine(gameOutput, "appsettings.Defaults.json"), Path.Combine(Folder, "appsettings.Defaults.json"));
+        CopyFolder(Path.Combine(gameOutput, "Content"), Path.Combine(Folder, "Content"));
+        Directory.SetCurrentDirectory(Folder);
+
+        Console.SetOut(Output);
+        Game = new BrivaRixGame();
+        Wp = (WorldProvider)typeof(BrivaRixGame).GetField("worldProvider", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(Game)!;
+        Frames(3);
+    }
+
+    public void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+            Game.RunOneFrame();
+    }
+
+    static void CopyFolder(string from, string to)
+    {
+        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            string target = Path.Combine(to, Path.GetRelativePath(from, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(target)!);
+            File.Copy(file, target);
+        }
+    }
+
+    public void Dispose()
+    {
+        Game.Dispose();
+        Directory.SetCurrentDirectory(Path.GetTempPath());
+        Directory.Delete(Folder, true);
+    }
+}
+
+[CollectionDefinition("Game")]
+public class GameCollection : ICollectionFixture<GameFixture> { }
