@@ -6,9 +6,9 @@ using Xunit;
 namespace BrivaRix.Tests;
 
 /// <summary>
-/// One running game for the whole test run (MonoGame allows one window per process). It starts in a
-/// fresh folder holding what the game's build puts in its output (defaults file and Content), as a user's
-/// first start does, and records what the game prints.
+/// One running game for the whole test run (MonoGame allows one window per process). It starts from the
+/// test's output folder, given what the game's build puts in its own output (defaults file and Content),
+/// as a user's first start does, and records what the game prints.
 /// </summary>
 public sealed class GameFixture : IDisposable
 {
@@ -19,15 +19,12 @@ public sealed class GameFixture : IDisposable
 
     public GameFixture()
     {
-        string gameOutput = Path.GetDirectoryName(typeof(BrivaRixGame).Assembly.Location)!;
         string[] configuration = AppContext.BaseDirectory.TrimEnd('/').Split('/')[^2..];
-        string built = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../src/bin", configuration[0], configuration[1]));
-        if (Directory.Exists(Path.Combine(built, "Content")))
-            gameOutput = built;
-
-        Folder = Directory.CreateTempSubdirectory("brivarix").FullName;
-        File.Copy(Path.Combine(gameOutput, "appsettings.Defaults.json"), Path.Combine(Folder, "appsettings.Defaults.json"));
+        string gameOutput = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../src/bin", configuration[0], configuration[1]));
+        Folder = AppContext.BaseDirectory;
         CopyFolder(Path.Combine(gameOutput, "Content"), Path.Combine(Folder, "Content"));
+        File.Copy(Path.Combine(gameOutput, "appsettings.Defaults.json"), Path.Combine(Folder, "appsettings.Defaults.json"), true);
+        File.Delete(Path.Combine(Folder, "appsettings.json"));
         Directory.SetCurrentDirectory(Folder);
 
         Console.SetOut(Output);
@@ -48,15 +45,13 @@ public sealed class GameFixture : IDisposable
         {
             string target = Path.Combine(to, Path.GetRelativePath(from, file));
             Directory.CreateDirectory(Path.GetDirectoryName(target)!);
-            File.Copy(file, target);
+            File.Copy(file, target, true);
         }
     }
 
     public void Dispose()
     {
         Game.Dispose();
-        Directory.SetCurrentDirectory(Path.GetTempPath());
-        Directory.Delete(Folder, true);
     }
 }
 

@@ -1,0 +1,36 @@
+using BrivaRix.Systems;
+using Xunit;
+
+namespace BrivaRix.Tests;
+
+[Collection("Game")]
+public class StartUpTests(GameFixture game)
+{
+    [Fact]
+    public void FirstStartCopiesTheSettingsLoadsTheContentAndShowsTheMainMenu()
+    {
+        string output = game.Output.ToString();
+        string[] inOrder =
+        [
+            "appsettings.json not found. Copying appsettings.Defaults.json to appsettings.json",
+            "Configuration:",
+            "[WorldProvider] Loading mesh: ",
+            "[MeshManager] Meshes loaded.",
+            "[AnimationManager] Animations loaded.",
+            "[SoundSystem] Sound effects loaded.",
+            "Loading Main Menu Background",
+            "Finished loading level 1",
+        ];
+        int at = 0;
+        foreach (string line in inOrder)
+        {
+            at = output.IndexOf(line, at, StringComparison.Ordinal);
+            Assert.True(at >= 0, $"missing or out of order: {line}");
+        }
+        Assert.True(File.Exists(Path.Combine(game.Folder, "appsettings.json")));
+        Assert.Equal("Hold at Bay 2", game.Game.Window.Title);
+        Assert.Equal(UIState.Menu, game.Wp.StateManager.State.UIState);
+        Assert.IsType<MainMenuBackgroundLevel>(game.Wp.Level);
+        Assert.Equal(150, game.Wp.StateManager.State.MapDimensions.Width);
+    }
+}
