@@ -14,7 +14,7 @@ foreach (var line in File.ReadLines(list))
     Directory.CreateDirectory(Path.GetDirectoryName(path));
     switch (kind)
     {
-        case "texture": File.WriteAllBytes(path + ".png", Placeholder.Png); break;
+        case "texture": File.WriteAllBytes(path + ".png", name.EndsWith("_highlighted") ? Placeholder.HighlightedPng : name.EndsWith("_down") ? Placeholder.DownPng : Placeholder.Png); break;
         case "mesh": Xnb.Model(path + "0"); File.WriteAllText(path + "0.fbx", Placeholder.Fbx); break;
         case "model": Xnb.Model(path); break;
         case "sound": Xnb.Sound(path, 2205); break;
@@ -141,10 +141,10 @@ static class Cube
 
 static class Placeholder
 {
-    // A blank 16x16 white PNG.
-    public static readonly byte[] Png = MakePng(16, 16);
+    // A blank 16x16 white PNG; a button's hover and pressed states are blank in lighter and darker grey.
+    public static readonly byte[] Png = MakePng(16, 16, 255), HighlightedPng = MakePng(16, 16, 200), DownPng = MakePng(16, 16, 140);
 
-    static byte[] MakePng(int width, int height)
+    static byte[] MakePng(int width, int height, byte grey)
     {
         var ms = new MemoryStream();
         ms.Write([137, 80, 78, 71, 13, 10, 26, 10]);
@@ -161,7 +161,8 @@ static class Placeholder
             for (int y = 0; y < height; y++)
             {
                 z.WriteByte(0);
-                z.Write(Enumerable.Repeat((byte)255, 4 * width).ToArray());
+                for (int x = 0; x < width; x++)
+                    z.Write([grey, grey, grey, 255]);
             }
         Chunk("IDAT", pixels.ToArray());
         Chunk("IEND", []);
