@@ -184,7 +184,6 @@ namespace BrivaRix
 			AddSystem(new BallEnemySystem(worldProvider));
 			AddSystem(new JumpiEnemySystem(worldProvider));
 			AddSystem(new CavemanEnemySystem(worldProvider));
-			AddSystem(new SplitterEnemySystem(worldProvider));
 			AddSystem(new GiorgioLaBombaSystem(worldProvider));
 			AddSystem(new CrabLegSystem(worldProvider));
 
@@ -208,6 +207,7 @@ namespace BrivaRix
 			AddSystem(new ImplosionSystem(worldProvider));
 			AddSystem(new FlameThrowerSystem(worldProvider));
 			AddSystem(new FlameSystem(worldProvider));
+			AddSystem(new SplitterEnemySystem(worldProvider));
 			AddSystem(new DeathSystem(worldProvider));
 			AddSystem(new DamageHandlerSystem(worldProvider));
 			AddSystem(new VanishSystem(worldProvider));

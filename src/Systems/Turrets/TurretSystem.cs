@@ -230,7 +230,7 @@ public class TurretSystem : Updateable
         Vector3 turretPos3 = new Vector3(turretPosition.X, 0, turretPosition.Y);
         Vector3 enemyPos3 = new Vector3(EnemyPosition.X, 0, EnemyPosition.Y);
 
-        float distance = Vector3.DistanceSquared(turretPos3, enemyPos3) / 900f;
+        float distance = Vector3.Distance(turretPos3, enemyPos3) / 30f;
         Vector3 interceptPoint = new Vector3(
             EnemyPosition.X + distance * enemyVelocity.X,
             0,
@@ -239,7 +239,7 @@ public class TurretSystem : Updateable
 
         for (int iteration = 0; iteration < 5; iteration++)
         {
-            distance = Vector3.DistanceSquared(turretPos3, interceptPoint) / 900f;
+            distance = Vector3.Distance(turretPos3, interceptPoint) / 30f;
             interceptPoint = new Vector3(
                 EnemyPosition.X + distance * enemyVelocity.X,
                 0,

@@ -1,0 +1,70 @@
+using Arch.Core.Extensions;
+using BrivaRix.Archetype;
+using BrivaRix.Components;
+using BrivaRix.Components.Enemies;
+using BrivaRix.Components.Hitpoints;
+using BrivaRix.Systems;
+using BrivaRix.Systems.Enemies.Intents.Intermediate;
+using BrivaRix.Systems.Hitpoints;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace BrivaRix.Tests;
+
+[Collection("Game")]
+public class EnemyTests(GameFixture game) : LevelTest(game)
+{
+    [Fact]
+    public void EnemiesStepDownTheDijkstraMapAroundAWallAndFromOffTheMapToItsEdge()
+    {
+        LoadLevel01();
+        var p = Open(4);
+        Player().Get<Transform>().Position = p.ToVector3();
+        Wp.Util.Positions.Update(T(0));
+        var dijkstra = new DijkstraContinued(Wp);
+        void Refresh()
+        {
+            dijkstra.Update(T(0));
+            dijkstra.Update(T(0));
+        }
+        var from = new Vector3(p.X + 3, 0, p.Y);
+
+        Refresh();
+        Assert.Equal(new Vector3(p.X + 2, 0, p.Y), dijkstra.GetBestLocation(from, TargetType.FindPlayer));
+        for (int y = -2; y <= 2; y++)
+            Wp.Archetype.Wall.Create(new GridPosition(p.X + 2, p.Y + y));
+        Refresh();
+        var step = dijkstra.GetBestLocation(from, TargetType.FindPlayer);
+        Assert.Equal((p.X + 3f, 1f), (step.X, MathF.Abs(step.Z - p.Y)));
+        Assert.Equal(new Vector3(0, 0, 10), dijkstra.GetBestLocation(new Vector3(-5, 0, 10), TargetType.FindCore));
+    }
+
+    [Fact]
+    public void ASplitterSplitsIntoFourWithHalfItsHealthTwoLevelsDeepAlsoWhenItsBurnKillsIt()
+    {
+        LoadLevel01(fight: true);
+        var at = Open(3);
+        Wp.Archetype.Enemy.Create(at, EnemyArchetypeType.Splitter);
+        var splitters = new SplitterEnemySystem(Wp);
+        var coroner = new Coroner(Wp);
+        List<int> KillAll()
+        {
+            foreach (var e in All<SplitterEnemy>())
+                e.Get<Health>().DoDamage(1000);
+            splitters.Update(T(0));
+            coroner.Update(T(0));
+            return All<SplitterEnemy>().Select(e => e.Get<Health>().Max).ToList();
+        }
+
+        Assert.Equal(Enumerable.Repeat(10, 4), KillAll());
+        Assert.Equal(Enumerable.Repeat(5, 16), KillAll());
+        Assert.Empty(KillAll());
+
+        var puffer = Wp.Archetype.Enemy.Create(at, EnemyArchetypeType.Splitter);
+        puffer.Get<Health>().Current = 1;
+        Wp.World.Add(puffer, new Burning(10f));
+        Wp.UpdateSystems.PerformAction(system => system.Update(T(0.6)));
+        Assert.False(puffer.IsAlive());
+        Assert.Equal(4, All<SplitterEnemy>().Count);
+    }
+}
