@@ -70,13 +70,13 @@ public class DeathSystem : Updateable
             {
                 //if we have a superset of all voxel data stored in our MeshManager, explode the mesh instead.
                 var nm = entity.Get<NamedMesh>();
-                if (nm == NamedMesh.ExplosiveBarrel_Small)
-                {
-                    //if the thing just exploded that has the potential to explode again, spawn a bomb at its position
-                    wp.World.Create(new Transform() { Position = pos }, new Bomb() { Damage = 100, Radius = 5, TimeOfExplosion = 0 });
-                }
                 if (MeshManager.ExplosionVoxels.ContainsKey(nm))
                 {
+                    if (nm == NamedMesh.ExplosiveBarrel_Small)
+                    {
+                        //if the thing just exploded that has the potential to explode again, spawn a bomb at its position
+                        wp.World.Create(new Transform() { Position = pos }, new Bomb() { Damage = 100, Radius = 5, TimeOfExplosion = 0 });
+                    }
                     ExplodeMesh(pos, scale, rot, nm);
                     return;
                 }

@@ -194,5 +194,5 @@ public class MeshManager : Loadable, Updateable
     public int NamedMeshCount(NamedMesh nm) { return _models[nm].Count; }
     public MeshId NamedMeshToId(NamedMesh nm, int idx = 0) { return _models[nm][idx]; }
 
-    public static Dictionary<NamedMesh, Dictionary<Vector3Int, Rgba32>> ExplosionVoxels = new();
+    public static System.Collections.Concurrent.ConcurrentDictionary<NamedMesh, Dictionary<Vector3Int, Rgba32>> ExplosionVoxels = new();
 }

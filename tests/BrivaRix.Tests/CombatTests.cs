@@ -3,6 +3,7 @@ using BrivaRix.Components;
 using BrivaRix.Components.Enemies;
 using BrivaRix.Components.Hitpoints;
 using BrivaRix.Components.Physics;
+using BrivaRix.Components.Rendering;
 using BrivaRix.Components.Turrets;
 using BrivaRix.Components.Weapons;
 using BrivaRix.Inventory;
@@ -144,6 +145,7 @@ public class CombatTests(GameFixture game) : LevelTest(game)
         Assert.Equal((5, 20, 7, 45, 100), Health());
 
         barrel.Get<Health>().DoDamage(10);
+        Assert.True(SpinWait.SpinUntil(() => MeshManager.ExplosionVoxels.ContainsKey(NamedMesh.ExplosiveBarrel_Small), 10000));
         new DeathSystem(Wp).Update(T(0));
         bombs.Update(T(0));
         Assert.Equal((0, 20, 0, 9, 36), Health());

@@ -115,7 +115,7 @@ public class InventorySystem : Updateable, Drawable
                 {
                     if (!inventoryAction.TriggerOnRelease() && currentKeyboardState.IsKeyDown(key))
                     {
-                        wp.StateManager.CurrentInventory().TriggerAction(gameTime, wp, inventoryAction);
+                        wp.StateManager.CurrentInventory().TriggerAction(gameTime, wp, inventoryAction, shortcut: true);
                     }else if(inventoryAction.TriggerOnRelease() && currentKeyboardState.IsKeyUp(key) && previousKeyboardState.IsKeyDown(key))
                     {
                         wp.StateManager.CurrentInventory().TriggerAction(gameTime, wp, inventoryAction);
