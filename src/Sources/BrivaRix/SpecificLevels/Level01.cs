@@ -70,7 +70,8 @@ public class Level01 : WaveLevel
         }
         wave.Batches.Add(new Batch()
         {
-            Enemies = new List<EnemyArchetypeType>()
+            Enemies = new List<EnemyArchetypeType>(),
+            CumulativeCooldownSeconds = batch.CumulativeCooldownSeconds + seconds
         });
     }
 

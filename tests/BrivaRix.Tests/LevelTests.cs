@@ -1,0 +1,122 @@
+using System.Reflection;
+using Arch.Core.Extensions;
+using BrivaRix.Components;
+using BrivaRix.Components.Enemies;
+using BrivaRix.Components.Hitpoints;
+using BrivaRix.Inventory;
+using BrivaRix.Systems;
+using BrivaRix.Systems.Hitpoints;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace BrivaRix.Tests;
+
+[Collection("Game")]
+public class LevelTests(GameFixture game) : GameTest(game)
+{
+    WaveLevel LoadLevel01()
+    {
+        Wp.LoadLevel(Wp.Levels[0]);
+        Wp.Util.Positions.Update(At(0));
+        return (WaveLevel)Wp.Level;
+    }
+
+    static void Advance(WaveLevel level, double seconds) => level.Update(At(0, seconds));
+
+    void Kill(IEnumerable<Arch.Core.Entity> entities)
+    {
+        foreach (var e in entities)
+            e.Get<Health>().Current = 0;
+        Registered<Coroner>().Update(At(0));
+    }
+
+    [Fact]
+    public void Level01CyclesBuildReadyFightRecoveryAndUnlock()
+    {
+        var level = LoadLevel01();
+        var wave = level.CurrentWave;
+        Assert.Equal((LevelState.Build, 30), (level.State, Wp.StateManager.State.BuildResources));
+        Advance(level, 44.9);
+        Assert.Equal(LevelState.Build, level.State);
+        Advance(level, 0.1);
+        Assert.Equal(LevelState.GettingReady, level.State);
+        Advance(level, 3);
+        Assert.Equal(LevelState.Fight, level.State);
+        Assert.Equal(wave.Batches[0].Enemies.Count, With<Enemy>().Count);
+        Advance(level, wave.Batches[0].CooldownSeconds - 0.1);
+        Assert.Equal(wave.Batches[0].Enemies.Count, With<Enemy>().Count);
+        Advance(level, 0.1);
+        Assert.Equal((wave.EnemyCount, 0), (With<Enemy>().Count, level.EnemiesNotYetSpawned()));
+
+        Kill(With<Enemy>());
+        Advance(level, 0.1);
+        Assert.Equal((LevelState.AfterFightTime, 30 + wave.Reward), (level.State, Wp.StateManager.State.BuildResources));
+        Advance(level, 3);
+        Assert.Equal(LevelState.UnlockScreen, level.State);
+    }
+
+    [Fact]
+    public void TheCoreFallingEndsTheGame()
+    {
+        var level = LoadLevel01();
+        Kill(With<BaseCore>());
+        Advance(level, 0.1);
+        Assert.Equal(LevelState.GameOver, level.State);
+    }
+
+    [Fact]
+    public void AnUnlockCardAddsItsActionAndAStatCardRaisesTheMaxEachTime()
+    {
+        LoadLevel01();
+        var state = Wp.StateManager.State;
+        Assert.DoesNotContain(state.AttackInventory.actions, a => a is ShotgunInventoryAction);
+        Wp.StateManager.UnlockUpgrade("ShotgunInventoryUpgrade");
+        var core = Assert.Single(With<BaseCore>());
+        for (int i = 1; i <= 2; i++)
+        {
+            Wp.StateManager.UnlockUpgrade("CoreHealthUpgrade");
+            Registered<BaseCoreSystem>().Update(At(0));
+            Assert.Equal(100 + 20 * i, core.Get<Health>().Max);
+            Assert.Contains(state.AttackInventory.actions, a => a is ShotgunInventoryAction);
+        }
+    }
+
+    [Fact]
+    public void CardsNeedTheirPrerequisitesAndTakenOnesReturnOnlyIfRepeatable()
+    {
+        HashSet<string> Offered(List<string> unlocked) =>
+            Enumerable.Range(0, 200).SelectMany(_ => Wp.Upgrades.UpgradeChoices(unlocked)).Select(u => u.Key).ToHashSet();
+        var first = Offered([]);
+        Assert.Contains("ShotgunInventoryUpgrade", first);
+        Assert.DoesNotContain("RifleInventoryUpgrade", first);
+        var later = Offered(["ShotgunInventoryUpgrade", "CoreHealthUpgrade"]);
+        Assert.Contains("RifleInventoryUpgrade", later);
+        Assert.Contains("CoreHealthUpgrade", later);
+        Assert.DoesNotContain("ShotgunInventoryUpgrade", later);
+    }
+
+    [Fact]
+    public void PressingEInTheTutorialMovesOnToTheMovementStep()
+    {
+        Wp.LoadLevel(Wp.Levels[1]);
+        var tutorial = (TutorialLevel)Wp.Level;
+        const string welcome = "Welcome to the tutorial!\nPress [E] to start!";
+        Assert.Equal(welcome, tutorial.CurrentText);
+        // Frames run through Game.RunOneFrame, which doesn't poll SDL's events (the window is never shown),
+        // so the key goes into MonoGame's keyboard state the way its SDL event loop would put it there.
+        var down = new List<Keys>();
+        typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, [down]);
+        void Press(Keys key)
+        {
+            down.Add(key);
+            Game.Frames(2);
+            down.Clear();
+            Game.Frames(1);
+        }
+
+        Press(Keys.W);
+        Assert.Equal(welcome, tutorial.CurrentText);
+        Press(Keys.E);
+        Assert.Equal("You can control the characters movement with the WASD keys\nPress [W] to walk up\nPress [A] to walk left\nPress [S] to walk down\nPress [D] to walk right", tutorial.CurrentText);
+    }
+}

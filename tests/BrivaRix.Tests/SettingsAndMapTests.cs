@@ -1,0 +1,52 @@
+using Arch.Core.Extensions;
+using BrivaRix.Components;
+using BrivaRix.Inventory;
+using Microsoft.Extensions.Configuration;
+using Xunit;
+
+namespace BrivaRix.Tests;
+
+[Collection("Game")]
+public class SettingsAndMapTests(GameFixture game) : GameTest(game)
+{
+    Systems.State StateFromDefaults(params (string, string?)[] overrides)
+    {
+        Wp.LoadLevel(Wp.Levels[0]);
+        Wp.StateManager.State.Stats = new Stats(new ConfigurationBuilder()
+            .SetBasePath(Game.Folder)
+            .AddJsonFile("appsettings.Defaults.json", optional: false, reloadOnChange: false)
+            .AddInMemoryCollection(overrides.Select(o => new KeyValuePair<string, string?>(o.Item1, o.Item2)))
+            .Build());
+        Wp.StateManager.BuildInventory();
+        return Wp.StateManager.State;
+    }
+
+    [Fact]
+    public void TheDefaultsStartWithTheRevolverAndWithWallAndRecycle()
+    {
+        var state = StateFromDefaults();
+        Assert.IsType<ShotInventoryAction>(Assert.Single(state.AttackInventory.actions));
+        Assert.Collection(state.BuildInventory.actions, a => Assert.IsType<WallInventoryAction>(a), a => Assert.IsType<RecycleInventoryAction>(a));
+    }
+
+    [Fact]
+    public void AllInventoryActionsAvailableOffersEveryAction()
+    {
+        var state = StateFromDefaults(("Debug:AllInventoryActionsAvailable", "true"));
+        Assert.All(Wp.InventoryActions.Actions.Values, a => Assert.True(a.Available, a.Name()));
+        Assert.Equal(Wp.InventoryActions.Actions.Count, state.AttackInventory.actions.Count + state.BuildInventory.actions.Count);
+    }
+
+    [Fact]
+    public void Map1HasKnownTilesAndOneCoreAndOneSpawnWhereCoreAndPlayerStand()
+    {
+        Wp.LoadLevel(Wp.Levels[0]);
+        var size = Wp.StateManager.State.MapDimensions;
+        Assert.Equal(size.Width * size.Height, Wp.FloorTiles.Count);
+        var core = Assert.Single(Wp.FloorTiles, t => t.Value == FloorType.Core).Key;
+        var spawn = Assert.Single(Wp.FloorTiles, t => t.Value == FloorType.PlayerSpawn).Key;
+        Assert.Equal(core, new GridPosition(Assert.Single(With<BaseCore>()).Get<Transform>().Position));
+        Assert.Equal(spawn, new GridPosition(Assert.Single(With<Player>()).Get<Transform>().Position));
+        Assert.Throws<Exception>(() => new FloorTile(1, 2, 3));
+    }
+}
