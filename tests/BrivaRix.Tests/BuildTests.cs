@@ -25,11 +25,11 @@ public class BuildTests(GameFixture game) : LevelTest(game)
         Use<TurretInventoryAction>(next);
 
         Assert.Equal(0, Wp.StateManager.State.BuildResources);
-        var wall = Assert.Single(All<Wall>(), w => w.Get<GridPosition>() == at);
+        var wall = Assert.Single(With<Wall>(), w => w.Get<GridPosition>() == at);
         Assert.Equal(45, wall.Get<Health>().Current);
-        var turret = Assert.Single(All<Turret>(), t => t.Get<GridPosition>() == next);
+        var turret = Assert.Single(With<Turret>(), t => t.Get<GridPosition>() == next);
         Assert.Equal(Wp.StateManager.State.Stats.SimpleTurretStats().Health, turret.Get<Health>().Current);
-        Assert.Single(All<TurretHead>(), h => h.Get<Parent>().ParentEntity == turret);
+        Assert.Single(With<TurretHead>(), h => h.Get<Parent>().ParentEntity == turret);
     }
 
     [Fact]
@@ -38,24 +38,24 @@ public class BuildTests(GameFixture game) : LevelTest(game)
         LoadLevel01();
         var state = Wp.StateManager.State;
         var at = Open(2);
-        int structures = All<PlayerStructure>().Count;
+        int structures = With<PlayerStructure>().Count;
 
         state.BuildResources = 9;
         Use<TurretInventoryAction>(at);
         state.BuildResources = 0;
         Use<WallInventoryAction>(at);
-        Assert.Equal((0, structures), (state.BuildResources, All<PlayerStructure>().Count));
+        Assert.Equal((0, structures), (state.BuildResources, With<PlayerStructure>().Count));
 
         state.BuildResources = 100;
         Use<WallInventoryAction>(at);
         var water = Wp.FloorTiles.First(t => t.Value == FloorType.Water).Key;
-        var barrel = All<Barrel>().Select(b => b.Get<GridPosition>()).First(g => Wp.FloorTiles[g].IsBuildable());
+        var barrel = With<Barrel>().Select(b => b.Get<GridPosition>()).First(g => Wp.FloorTiles[g].IsBuildable());
         foreach (var tile in new[] { water, Wp.Util.Positions.Core, at, barrel })
         {
             Use<WallInventoryAction>(tile);
             Use<TurretInventoryAction>(tile);
         }
-        Assert.Equal((99, structures + 1), (state.BuildResources, All<PlayerStructure>().Count));
+        Assert.Equal((99, structures + 1), (state.BuildResources, With<PlayerStructure>().Count));
     }
 
     [Fact]
@@ -74,10 +74,10 @@ public class BuildTests(GameFixture game) : LevelTest(game)
         Use<RecycleInventoryAction>(next);
         Assert.Equal(11, state.BuildResources);
         Game.Frames(1);
-        Assert.DoesNotContain(All<PlayerStructure>(), s => s.Get<GridPosition>() == at || s.Get<GridPosition>() == next);
-        Assert.Empty(All<TurretHead>());
+        Assert.DoesNotContain(With<PlayerStructure>(), s => s.Get<GridPosition>() == at || s.Get<GridPosition>() == next);
+        Assert.Empty(With<TurretHead>());
 
-        var barrel = All<Barrel>()[0];
+        var barrel = With<Barrel>()[0];
         Use<RecycleInventoryAction>(barrel.Get<GridPosition>());
         Assert.Equal(16, state.BuildResources);
         Assert.False(barrel.IsAlive());
@@ -85,7 +85,7 @@ public class BuildTests(GameFixture game) : LevelTest(game)
         Use<RecycleInventoryAction>(at);
         Use<RecycleInventoryAction>(Wp.Util.Positions.Core);
         Assert.Equal(16, state.BuildResources);
-        Assert.Single(All<BaseCore>());
+        Assert.Single(With<BaseCore>());
     }
 
     [Fact]
@@ -94,7 +94,7 @@ public class BuildTests(GameFixture game) : LevelTest(game)
         LoadLevel01(fight: true);
         var at = Open(2);
         Wp.Archetype.Tower.CreateTurret(at, 10);
-        var turret = All<Turret>().Single();
+        var turret = With<Turret>().Single();
         var wall = Wp.Archetype.Wall.Create(new GridPosition(at.X + 1, at.Y));
         var barrel = Wp.Archetype.ExplosiveBarrel.CreateBarrel(new GridPosition(at.X - 1, at.Y));
         var player = Player();
@@ -114,7 +114,7 @@ public class BuildTests(GameFixture game) : LevelTest(game)
             coroner.Update(T(1 / 60.0));
             return (turret.Get<Health>().Current, wall.Get<Health>().Current, barrel.Get<Health>().Current, player.Get<Health>().Current);
         }
-        int HealEffects() => All<NamedMesh>().Count(e => e.Get<NamedMesh>() == NamedMesh.Heal);
+        int HealEffects() => With<NamedMesh>().Count(e => e.Get<NamedMesh>() == NamedMesh.Heal);
 
         Assert.Equal((0, 30, 5, 50), Frame());
         Frame();

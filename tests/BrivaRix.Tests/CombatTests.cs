@@ -27,7 +27,7 @@ public class CombatTests(GameFixture game) : LevelTest(game)
         var player = Player().Get<Transform>().Position;
         Aim(new GridPosition((int)player.X + 5, (int)player.Z));
         void Fire() => inventory.TriggerAction(T(0), Wp);
-        int Shots() => All<Projectile>().Count;
+        int Shots() => With<Projectile>().Count;
 
         Fire();
         Fire();
@@ -73,11 +73,11 @@ public class CombatTests(GameFixture game) : LevelTest(game)
             Game.Frames(1);
 
         Assert.Equal(20 - Wp.StateManager.State.Stats.PlayerSettings.AttackStrength, crab.Get<Health>().Current);
-        Assert.Contains(All<Hitpoint>(), h => h.Get<Hitpoint>().Value == Wp.StateManager.State.Stats.PlayerSettings.AttackStrength);
+        Assert.Contains(With<Hitpoint>(), h => h.Get<Hitpoint>().Value == Wp.StateManager.State.Stats.PlayerSettings.AttackStrength);
         crab.Get<Health>().DoDamage(20);
         Game.Frames(1);
         Assert.False(crab.IsAlive());
-        Assert.Empty(All<CrabLeg>());
+        Assert.Empty(With<CrabLeg>());
     }
 
     [Fact]
@@ -86,12 +86,12 @@ public class CombatTests(GameFixture game) : LevelTest(game)
         LoadLevel01(fight: true);
         var at = Open(6);
         Wp.Archetype.Tower.CreateTurret(at, 10);
-        var turret = All<Turret>().Single();
+        var turret = With<Turret>().Single();
         var near = Crab(at.X, at.Y + 6);
         near.Get<Inertia>().Velocity = new Vector3(3, 0, 0);
         Crab(at.X - 10, at.Y);
         var turrets = new TurretSystem(Wp);
-        int Shots() => All<Projectile>().Count;
+        int Shots() => With<Projectile>().Count;
         void Run(int frames)
         {
             for (int i = 0; i < frames; i++)
@@ -136,7 +136,7 @@ public class CombatTests(GameFixture game) : LevelTest(game)
 
         var grenade = new GrenadeSettings(c.ToVector3()) { DamageTargetType = DamageTargetType.EnemyAndProp };
         Wp.Archetype.Grenade.CreateByVelocity(c.ToVector3(), Vector3.Zero, grenade);
-        All<Bomb>().Single().Get<Transform>().Position.Y = 0;
+        With<Bomb>().Single().Get<Transform>().Position.Y = 0;
         clock.Update(T(1.8));
         bombs.Update(T(0));
         Assert.Equal((20, 20, 10, 45, 100), Health());
@@ -149,7 +149,7 @@ public class CombatTests(GameFixture game) : LevelTest(game)
         new DeathSystem(Wp).Update(T(0));
         bombs.Update(T(0));
         Assert.Equal((0, 20, 0, 9, 36), Health());
-        Assert.Empty(All<Bomb>());
+        Assert.Empty(With<Bomb>());
     }
 
     [Fact]
@@ -161,7 +161,7 @@ public class CombatTests(GameFixture game) : LevelTest(game)
         Wp.World.Add(crab, new Burning(1f));
         var barrel = Wp.Archetype.ExplosiveBarrel.CreateBarrel(new GridPosition(at.X + 2, at.Y));
         Wp.Archetype.Tower.CreateFlamethrower(new GridPosition(at.X - 2, at.Y), 10);
-        int burning = All<Burning>().Count;
+        int burning = With<Burning>().Count;
         var flames = new FlameSystem(Wp);
 
         var health = new List<int>();
@@ -182,6 +182,6 @@ public class CombatTests(GameFixture game) : LevelTest(game)
         Level.StartBuild();
         flames.Update(T(0.3));
         Assert.False(crab.Has<Burning>() || barrel.Has<Burning>());
-        Assert.Equal(burning - 1, All<Burning>().Count);
+        Assert.Equal(burning - 1, With<Burning>().Count);
     }
 }

@@ -49,11 +49,11 @@ public class EnemyTests(GameFixture game) : LevelTest(game)
         var coroner = new Coroner(Wp);
         List<int> KillAll()
         {
-            foreach (var e in All<SplitterEnemy>())
+            foreach (var e in With<SplitterEnemy>())
                 e.Get<Health>().DoDamage(1000);
             splitters.Update(T(0));
             coroner.Update(T(0));
-            return All<SplitterEnemy>().Select(e => e.Get<Health>().Max).ToList();
+            return With<SplitterEnemy>().Select(e => e.Get<Health>().Max).ToList();
         }
 
         Assert.Equal(Enumerable.Repeat(10, 4), KillAll());
@@ -65,6 +65,6 @@ public class EnemyTests(GameFixture game) : LevelTest(game)
         Wp.World.Add(puffer, new Burning(10f));
         Wp.UpdateSystems.PerformAction(system => system.Update(T(0.6)));
         Assert.False(puffer.IsAlive());
-        Assert.Equal(4, All<SplitterEnemy>().Count);
+        Assert.Equal(4, With<SplitterEnemy>().Count);
     }
 }

@@ -14,10 +14,8 @@ namespace BrivaRix.Tests;
 /// <summary>
 /// Level01 as Play loads it, driven through the game's own actions and systems with explicit game times.
 /// </summary>
-public abstract class LevelTest(GameFixture game)
+public abstract class LevelTest(GameFixture game) : GameTest(game)
 {
-    protected readonly GameFixture Game = game;
-    protected WorldProvider Wp => Game.Wp;
     protected WaveLevel Level => (WaveLevel)Wp.Level;
 
     protected static GameTime T(double seconds) => new(TimeSpan.Zero, TimeSpan.FromSeconds(seconds));
@@ -31,26 +29,19 @@ public abstract class LevelTest(GameFixture game)
             return;
         Level.StartFight();
         Level.Update(T(3));
-        foreach (var enemy in All<Enemy>())
+        foreach (var enemy in With<Enemy>())
             enemy.Get<Health>().DoDamage(1000);
         new Coroner(Wp).Update(T(0));
     }
 
-    protected List<Entity> All<TComponent>()
-    {
-        var found = new List<Entity>();
-        Wp.World.Query(new QueryDescription().WithAll<TComponent>(), (Entity e) => found.Add(e));
-        return found;
-    }
-
-    protected Entity Player() => All<Player>().Single();
+    protected Entity Player() => With<Player>().Single();
 
     protected Entity Crab(int x, int y) => Wp.Archetype.Enemy.Create(new GridPosition(x, y), EnemyArchetypeType.Crab);
 
     /// <summary>The first tile whose square of the given radius is free grass or sand.</summary>
     protected GridPosition Open(int radius)
     {
-        var taken = All<GridPosition>().Select(e => e.Get<GridPosition>()).ToHashSet();
+        var taken = With<GridPosition>().Select(e => e.Get<GridPosition>()).ToHashSet();
         bool Free(int x, int y) => Wp.FloorTiles.GetValueOrDefault(new GridPosition(x, y)) is FloorType.Grass or FloorType.Sand
                                    && !taken.Contains(new GridPosition(x, y));
         var near = Enumerable.Range(-radius, 2 * radius + 1).ToList();
