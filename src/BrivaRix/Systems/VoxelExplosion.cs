@@ -29,8 +29,6 @@ public class VoxelExplosion : Updateable
         description = description.WithAll<NamedMesh, ParticleEffect, Transform>();
         wp.World.Query(in description, (Entity entity, ref NamedMesh nm, ref ParticleEffect pa, ref Transform tf) =>
         {
-            if (pa.Type == ParticleType.Kill)
-                return;
             // update lifespan
             if (pa.AgeInMs > pa.LifespanInMs)
             {
