@@ -184,4 +184,20 @@ public class CombatTests(GameFixture game) : LevelTest(game)
         Assert.False(crab.Has<Burning>() || barrel.Has<Burning>());
         Assert.Equal(burning - 1, With<Burning>().Count);
     }
+
+    [Fact]
+    public void ExplosionDebrisFallsAndIsGoneWhenItsLifeEnds()
+    {
+        LoadLevel01();
+        var debris = new VoxelExplosion(Wp);
+        var earlier = With<ParticleEffect>().ToHashSet();
+        Wp.Archetype.Particle.CreateExplosion(20, new Vector3(20, 2, 20), Color.Red, Color.Orange);
+        var piece = With<ParticleEffect>().First(e => !earlier.Contains(e));
+        float height = piece.Get<Transform>().Position.Y;
+        debris.Update(T(0.1));
+        Assert.NotEqual(height, piece.Get<Transform>().Position.Y);
+        for (int i = 0; i < 60; i++)
+            debris.Update(T(0.1));
+        Assert.False(piece.IsAlive());
+    }
 }
