@@ -54,7 +54,6 @@ public class SlimeNadeInventoryAction : InventoryAction, InventoryCooldown, Load
 
     public void Trigger(GameTime gameTime, Vector3 playerPosition, Vector3 cursorPosition)
     {
-        _type = InventoryActionType.Equipment;
         if (_actionCooldown.TryReset())
         {
             wp.World.Create(new Sound { SoundEffect = TriggerSound, PlayEffect = true, Is3D = true, SourcePosition = playerPosition });
