@@ -200,4 +200,16 @@ public class CombatTests(GameFixture game) : LevelTest(game)
             debris.Update(T(0.1));
         Assert.False(piece.IsAlive());
     }
+
+    [Fact]
+    public void AThrownSlimenadeStaysInTheFightToolbar()
+    {
+        LoadLevel01(fight: true);
+        Wp.StateManager.UnlockUpgrade("SlimeGrenadeInventoryUpgrade");
+        var slimenade = Wp.InventoryActions.Actions[nameof(SlimeNadeInventoryAction)];
+        Wp.StateManager.State.AttackInventory.TriggerAction(T(0), Wp, slimenade);
+        Assert.NotEmpty(With<Impact>());
+        Wp.StateManager.BuildInventory();
+        Assert.Contains(slimenade, Wp.StateManager.State.AttackInventory.actions);
+    }
 }
