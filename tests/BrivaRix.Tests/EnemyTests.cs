@@ -2,6 +2,7 @@ using Arch.Core.Extensions;
 using BrivaRix.Archetype;
 using BrivaRix.Components;
 using BrivaRix.Components.Enemies;
+using BrivaRix.Components.Enemies.Intents;
 using BrivaRix.Components.Hitpoints;
 using BrivaRix.Systems;
 using BrivaRix.Systems.Enemies.Intents.Intermediate;
@@ -66,5 +67,29 @@ public class EnemyTests(GameFixture game) : LevelTest(game)
         Wp.UpdateSystems.PerformAction(system => system.Update(T(0.6)));
         Assert.False(puffer.IsAlive());
         Assert.Equal(4, With<SplitterEnemy>().Count);
+    }
+
+    [Fact]
+    public void AGiorgioThatReachesItsTargetArmsAndWhenItsFuseEndsBecomesABomb()
+    {
+        LoadLevel01(fight: true);
+        var at = Open(3);
+        Player().Get<Transform>().Position = at.ToVector3();
+        Wp.Util.Positions.Update(T(0));
+        for (int i = 0; i < 4; i++)
+            Wp.DijkstraContinued.Update(T(0));
+        var giorgio = Wp.Archetype.Enemy.Create(at, EnemyArchetypeType.GiorgoLaBomba);
+        giorgio.Add(new HighLevelIntent { IntentType = HighLevelIntentType.Player });
+        giorgio.Add(new IntermediateLevelIntent());
+        var system = new GiorgioLaBombaSystem(Wp);
+
+        system.Update(T(0.1));
+        Assert.True(giorgio.Get<GiorgioLaBombaEnemy>().Triggered);
+        system.Update(T(1));
+        Assert.True(giorgio.IsAlive());
+        system.Update(T(2));
+        Assert.False(giorgio.IsAlive());
+        var bomb = With<Bomb>().Single();
+        Assert.Equal((75, 4, at.ToVector3()), (bomb.Get<Bomb>().Damage, bomb.Get<Bomb>().Radius, bomb.Get<Transform>().Position));
     }
 }
