@@ -186,6 +186,19 @@ public class CombatTests(GameFixture game) : LevelTest(game)
     }
 
     [Fact]
+    public void AHitOnThePlayerShakesTheCamera()
+    {
+        LoadLevel01(fight: true);
+        Wp.ScreenShake.Update(T(30));
+        Assert.True(Wp.ScreenShake.GetShakeOffset().Length() < 1e-6f);
+
+        Player().Get<Health>().DoDamage(5);
+        new DamageHandlerSystem(Wp).Update(T(0));
+        Wp.ScreenShake.Update(T(0));
+        Assert.True(Wp.ScreenShake.GetShakeOffset().Length() > 1e-3f);
+    }
+
+    [Fact]
     public void ExplosionDebrisFallsAndIsGoneWhenItsLifeEnds()
     {
         LoadLevel01();
