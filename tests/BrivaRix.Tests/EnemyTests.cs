@@ -76,8 +76,8 @@ public class EnemyTests(GameFixture game) : LevelTest(game)
         var at = Open(3);
         Player().Get<Transform>().Position = at.ToVector3();
         Wp.Util.Positions.Update(T(0));
-        for (int i = 0; i < 4; i++)
-            Wp.DijkstraContinued.Update(T(0));
+        Wp.DijkstraContinued.Update(T(0));
+        Wp.DijkstraContinued.Update(T(0));
         var giorgio = Wp.Archetype.Enemy.Create(at, EnemyArchetypeType.GiorgoLaBomba);
         giorgio.Add(new HighLevelIntent { IntentType = HighLevelIntentType.Player });
         giorgio.Add(new IntermediateLevelIntent());
