@@ -11,6 +11,7 @@ using BrivaRix.Systems;
 using BrivaRix.Systems.Turrets;
 using BrivaRix.Systems.Weapons;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace BrivaRix.Tests;
@@ -212,6 +213,23 @@ public class CombatTests(GameFixture game) : LevelTest(game)
         for (int i = 0; i < 60; i++)
             debris.Update(T(0.1));
         Assert.False(piece.IsAlive());
+    }
+
+    [Fact]
+    public void EachPhasePlaysItsSongAndARevolverShotMakesItsSound()
+    {
+        LoadLevel01();
+        Assert.Same(Wp.Content.Load<Song>("SFX/song_build"), MediaPlayer.Queue.ActiveSong);
+        Level.StartFight();
+        Assert.Same(Wp.Content.Load<Song>("SFX/song_build"), MediaPlayer.Queue.ActiveSong);
+        Level.Update(T(3));
+        Assert.Same(Wp.Content.Load<Song>("SFX/song_fight"), MediaPlayer.Queue.ActiveSong);
+
+        var inventory = Wp.StateManager.State.AttackInventory;
+        var player = Player().Get<Transform>().Position;
+        Aim(new GridPosition((int)player.X + 5, (int)player.Z));
+        inventory.TriggerAction(T(0), Wp);
+        Assert.Contains(With<Sound>(), e => e.Get<Sound>().SoundEffect == inventory.ActiveAction().TriggerSound);
     }
 
     [Fact]

@@ -5,9 +5,11 @@ using BrivaRix.Components.Enemies;
 using BrivaRix.Components.Enemies.Intents;
 using BrivaRix.Components.Hitpoints;
 using BrivaRix.Systems;
+using BrivaRix.Systems.Draw;
 using BrivaRix.Systems.Enemies.Intents.Intermediate;
 using BrivaRix.Systems.Hitpoints;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace BrivaRix.Tests;
@@ -91,5 +93,31 @@ public class EnemyTests(GameFixture game) : LevelTest(game)
         Assert.False(giorgio.IsAlive());
         var bomb = With<Bomb>().Single();
         Assert.Equal((75, 4, at.ToVector3()), (bomb.Get<Bomb>().Damage, bomb.Get<Bomb>().Radius, bomb.Get<Transform>().Position));
+    }
+
+    [Fact]
+    public void EachLivingEnemyOutOfViewGetsASquareAtTheScreenEdge()
+    {
+        LoadLevel01(fight: true);
+        DrawEnemyLocation markers = null!;
+        Wp.DrawSystems.PerformAction(s => markers ??= s as DrawEnemyLocation);
+        var player = Player().Get<Transform>().Position;
+        Aim(new GridPosition((int)player.X, (int)player.Z));
+        Crab((int)player.X - 5, (int)player.Z);
+        Crab((int)player.X + 20, (int)player.Z);
+
+        var device = Wp.GraphicsDevice;
+        using var screen = new RenderTarget2D(device, device.PresentationParameters.BackBufferWidth, device.PresentationParameters.BackBufferHeight);
+        device.SetRenderTarget(screen);
+        device.Clear(Color.Black);
+        Wp.SpriteBatch.Begin();
+        markers.Draw(new GameTime(TimeSpan.FromSeconds(0.5), TimeSpan.Zero));
+        Wp.SpriteBatch.End();
+        device.SetRenderTarget(null);
+        var pixels = new Color[screen.Width * screen.Height];
+        screen.GetData(pixels);
+        Assert.Equal(2 * 15 * 15, pixels.Count(c => c != Color.Black));
+        Assert.NotEqual(Color.Black, pixels[27 * screen.Width + 27]);
+        Assert.NotEqual(Color.Black, pixels[27 * screen.Width + screen.Width - 28]);
     }
 }

@@ -1,11 +1,16 @@
 using System.Reflection;
+using Arch.Core;
 using Arch.Core.Extensions;
 using BrivaRix.Components;
 using BrivaRix.Components.Enemies;
 using BrivaRix.Components.Hitpoints;
+using BrivaRix.Components.Physics;
+using BrivaRix.Components.Rendering;
 using BrivaRix.Inventory;
 using BrivaRix.Systems;
 using BrivaRix.Systems.Hitpoints;
+using BrivaRix.Systems.Weapons;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -93,6 +98,49 @@ public class LevelTests(GameFixture game) : GameTest(game)
         Assert.Contains("RifleInventoryUpgrade", later);
         Assert.Contains("CoreHealthUpgrade", later);
         Assert.DoesNotContain("ShotgunInventoryUpgrade", later);
+    }
+
+    [Fact]
+    public void TorchesOnlySmokeInTheDayOfBuildAndFlameInTheNightOfFight()
+    {
+        var level = LoadLevel01();
+        var fires = Registered<FlameSystem>();
+        int flames = With<TemperatureCooldown>().Count;
+        fires.Update(At(0));
+        Assert.Equal(flames, With<TemperatureCooldown>().Count);
+        Advance(level, 45);
+        Advance(level, 3);
+        Assert.Equal(LevelState.Fight, level.State);
+        fires.Update(At(0));
+        Assert.True(With<TemperatureCooldown>().Count > flames);
+    }
+
+    [Fact]
+    public void ParticlesLandingOnWaterSplashBlueButNotOnSandAndTheBoatsBob()
+    {
+        LoadLevel01();
+        Entity Land(FloorType floor)
+        {
+            var tile = Wp.FloorTiles.First(t => t.Value == floor).Key;
+            return Wp.World.Create(NamedMesh.UntexturedCube, new ParticleEffect(),
+                new Transform(new Vector3(tile.X + 0.5f, 0, tile.Y + 0.5f)) { Scale = Vector3.One * 0.2f });
+        }
+        var onSand = Land(FloorType.Sand);
+        var onWater = Enumerable.Range(0, 20).Select(_ => Land(FloorType.Water)).ToList();
+        var before = With<Bouncy>().ToHashSet();
+        Registered<SplashSystem>().Update(At(0));
+        Assert.True(onSand.IsAlive());
+        Assert.DoesNotContain(onWater, e => e.IsAlive());
+        var splash = With<Bouncy>().Where(e => !before.Contains(e)).ToList();
+        Assert.NotEmpty(splash);
+        Assert.All(splash, e => Assert.True(e.Get<MeshColor>().Color.B > e.Get<MeshColor>().Color.R));
+
+        var boat = With<Bobber>().First();
+        var bobber = boat.Get<Bobber>();
+        var bob = Registered<BobSystem>();
+        var heights = Enumerable.Range(0, 8).Select(_ => { bob.Update(At(0, 0.25)); return boat.Get<Transform>().Position.Y; }).ToList();
+        Assert.All(heights, y => Assert.InRange(y, bobber.Base, bobber.Base + bobber.Amplitude));
+        Assert.True(heights.Max() - heights.Min() > bobber.Amplitude / 2);
     }
 
     [Fact]
