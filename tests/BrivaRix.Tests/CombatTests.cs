@@ -11,7 +11,6 @@ using BrivaRix.Systems;
 using BrivaRix.Systems.Turrets;
 using BrivaRix.Systems.Weapons;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace BrivaRix.Tests;
@@ -33,6 +32,7 @@ public class CombatTests(GameFixture game) : LevelTest(game)
         Fire();
         Fire();
         Assert.Equal((1, 5), (Shots(), revolver.ShotsRemaining)); // ShotAction: cooldown 0.3 s, magazine 6, reload 1.5 s
+        Assert.Contains(With<Sound>(), e => e.Get<Sound>().SoundEffect == revolver.TriggerSound);
         for (int i = 0; i < 5; i++)
         {
             inventory.Update(T(0.31));
@@ -213,23 +213,6 @@ public class CombatTests(GameFixture game) : LevelTest(game)
         for (int i = 0; i < 60; i++)
             debris.Update(T(0.1));
         Assert.False(piece.IsAlive());
-    }
-
-    [Fact]
-    public void EachPhasePlaysItsSongAndARevolverShotMakesItsSound()
-    {
-        LoadLevel01();
-        Assert.Same(Wp.Content.Load<Song>("SFX/song_build"), MediaPlayer.Queue.ActiveSong);
-        Level.StartFight();
-        Assert.Same(Wp.Content.Load<Song>("SFX/song_build"), MediaPlayer.Queue.ActiveSong);
-        Level.Update(T(3));
-        Assert.Same(Wp.Content.Load<Song>("SFX/song_fight"), MediaPlayer.Queue.ActiveSong);
-
-        var inventory = Wp.StateManager.State.AttackInventory;
-        var player = Player().Get<Transform>().Position;
-        Aim(new GridPosition((int)player.X + 5, (int)player.Z));
-        inventory.TriggerAction(T(0), Wp);
-        Assert.Contains(With<Sound>(), e => e.Get<Sound>().SoundEffect == inventory.ActiveAction().TriggerSound);
     }
 
     [Fact]

@@ -12,6 +12,7 @@ using BrivaRix.Systems.Hitpoints;
 using BrivaRix.Systems.Weapons;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace BrivaRix.Tests;
@@ -98,6 +99,18 @@ public class LevelTests(GameFixture game) : GameTest(game)
         Assert.Contains("RifleInventoryUpgrade", later);
         Assert.Contains("CoreHealthUpgrade", later);
         Assert.DoesNotContain("ShotgunInventoryUpgrade", later);
+    }
+
+    [Fact]
+    public void BuildAndPreparationPlayTheBuildSongAndTheFightItsOwn()
+    {
+        var level = LoadLevel01();
+        var buildSong = Wp.Content.Load<Song>("SFX/song_build");
+        Assert.Same(buildSong, MediaPlayer.Queue.ActiveSong);
+        Advance(level, 45);
+        Assert.Same(buildSong, MediaPlayer.Queue.ActiveSong);
+        Advance(level, 3);
+        Assert.Same(Wp.Content.Load<Song>("SFX/song_fight"), MediaPlayer.Queue.ActiveSong);
     }
 
     [Fact]
