@@ -329,6 +329,7 @@ namespace BrivaRix
 			gameTime = new GameTime(gameTime.TotalGameTime, gameTime.ElapsedGameTime);
 			var viewport = worldProvider.InputManager.GetViewportKeyboardState();
 			var oldViewport = worldProvider.InputManager.GetPreviousViewportKeyboardState();
+			Point? mouseCenter = null;
 
 			if (worldProvider.StateManager.State.UIState == UIState.Paused)
 			{
@@ -373,7 +374,7 @@ namespace BrivaRix
 						}
 						else
 						{
-							Mouse.SetPosition(viewPort.Width / 2, viewPort.Height / 2);
+							mouseCenter = new Point(viewPort.Width / 2, viewPort.Height / 2);
 						}
 					}
 
@@ -429,6 +430,8 @@ namespace BrivaRix
 			}
 
 			updateables.PerformAction(sys => sys.Update(gameTime));
+			if (mouseCenter is Point center)
+				Mouse.SetPosition(center.X, center.Y);
 			stopwatch.Stop();
 			if (stopwatch.ElapsedMilliseconds > 30)
 			{

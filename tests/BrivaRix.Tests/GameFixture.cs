@@ -16,11 +16,12 @@ public sealed class GameFixture : IDisposable
     public readonly WorldProvider Wp;
     public readonly StringWriter Output = new();
     public readonly string Folder;
+    public readonly string GameOutput;
 
     public GameFixture()
     {
         string[] configuration = AppContext.BaseDirectory.TrimEnd('/').Split('/')[^2..];
-        string gameOutput = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../src/bin", configuration[0], configuration[1]));
+        string gameOutput = GameOutput = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../src/bin", configuration[0], configuration[1]));
         Folder = AppContext.BaseDirectory;
         CopyFolder(Path.Combine(gameOutput, "Content"), Path.Combine(Folder, "Content"));
         File.Copy(Path.Combine(gameOutput, "appsettings.Defaults.json"), Path.Combine(Folder, "appsettings.Defaults.json"), true);

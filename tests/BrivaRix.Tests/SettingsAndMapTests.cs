@@ -1,7 +1,13 @@
+using System.Reflection;
+using Arch.Core;
 using Arch.Core.Extensions;
 using BrivaRix.Components;
 using BrivaRix.Inventory;
+using BrivaRix.Systems;
+using BrivaRix.Systems.Camera;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace BrivaRix.Tests;
@@ -48,5 +54,30 @@ public class SettingsAndMapTests(GameFixture game) : GameTest(game)
         Assert.Equal(core, new GridPosition(Assert.Single(With<BaseCore>()).Get<Transform>().Position));
         Assert.Equal(spawn, new GridPosition(Assert.Single(With<Player>()).Get<Transform>().Position));
         Assert.Throws<Exception>(() => new FloorTile(1, 2, 3));
+    }
+
+    [Fact]
+    public void InFpsModeTheCameraTurnsWithTheMouseBeforeItIsCentredAgain()
+    {
+        Wp.LoadLevel(Wp.Levels[0]);
+        var camera = new FPSCamera(Wp, () => Entity.Null);
+        Wp.UpdateSystems.Add(camera);
+        Wp.Config["Debug:FPS"] = "true";
+        try
+        {
+            Point centre = Wp.GraphicsDevice.Viewport.Bounds.Center;
+            Game.Frames(1);
+            Vector3 before = Matrix.Invert(camera.ViewMatrix).Forward;
+            Mouse.SetPosition(centre.X + 300, centre.Y);
+            Game.Frames(1);
+            Vector3 after = Matrix.Invert(camera.ViewMatrix).Forward;
+            Assert.True(Vector3.Cross(before, after).Y < -0.1f, $"{before} -> {after}");
+            Assert.Equal(centre, Mouse.GetState().Position);
+        }
+        finally
+        {
+            Wp.Config["Debug:FPS"] = "false";
+            ((List<Updateable>)typeof(SystemTimeMeasure<Updateable>).GetField("systems", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(Wp.UpdateSystems)!).Remove(camera);
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using BrivaRix.Systems;
 using Xunit;
 
@@ -32,5 +33,19 @@ public class StartUpTests(GameFixture game)
         Assert.Equal(UIState.Menu, game.Wp.StateManager.State.UIState);
         Assert.IsType<MainMenuBackgroundLevel>(game.Wp.Level);
         Assert.Equal(150, game.Wp.StateManager.State.MapDimensions.Width);
+    }
+
+    [Fact]
+    public void DotnetRunStartsTheGameInItsOutputFolder()
+    {
+        string project = Path.GetFullPath(Path.Combine(game.GameOutput, "../../../BrivaRix.csproj"));
+        string configuration = Path.GetFileName(Path.GetDirectoryName(game.GameOutput))!;
+        var msbuild = Process.Start(new ProcessStartInfo("dotnet", ["msbuild", project, "-getProperty:RunWorkingDirectory", $"-p:Configuration={configuration}"])
+        {
+            RedirectStandardOutput = true,
+        })!;
+        string folder = msbuild.StandardOutput.ReadToEnd().Trim();
+        msbuild.WaitForExit();
+        Assert.Equal(game.GameOutput, Path.TrimEndingDirectorySeparator(folder));
     }
 }
