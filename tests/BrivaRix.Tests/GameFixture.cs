@@ -21,10 +21,10 @@ public sealed class GameFixture : IDisposable
     public GameFixture()
     {
         string[] configuration = AppContext.BaseDirectory.TrimEnd('/').Split('/')[^2..];
-        string gameOutput = GameOutput = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../src/bin", configuration[0], configuration[1]));
+        GameOutput = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../src/bin", configuration[0], configuration[1]));
         Folder = AppContext.BaseDirectory;
-        CopyFolder(Path.Combine(gameOutput, "Content"), Path.Combine(Folder, "Content"));
-        File.Copy(Path.Combine(gameOutput, "appsettings.Defaults.json"), Path.Combine(Folder, "appsettings.Defaults.json"), true);
+        CopyFolder(Path.Combine(GameOutput, "Content"), Path.Combine(Folder, "Content"));
+        File.Copy(Path.Combine(GameOutput, "appsettings.Defaults.json"), Path.Combine(Folder, "appsettings.Defaults.json"), true);
         File.Delete(Path.Combine(Folder, "appsettings.json"));
         Directory.SetCurrentDirectory(Folder);
 
