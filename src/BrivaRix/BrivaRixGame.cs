@@ -161,6 +161,7 @@ namespace BrivaRix
 
 			AddSystem(new TimeAliveSystem(worldProvider));
 			AddSystem(new TimeToDieSystem(worldProvider));
+			AddSystem(new TemperatureCooldownSystem(worldProvider));
 			AddSystem(new VoxelExplosion(worldProvider));
 			AddSystem(new InventorySystem(worldProvider));
 			AddSystem(new CloudSystem(worldProvider));

@@ -53,9 +53,9 @@ public class Stats
         WallActionConfiguration = Config.GetSection("InventoryActions").GetSection("WallAction").Get<InventoryActionConfiguration.WallActionConfiguration>();
         ExplosiveBarrelActionConfiguration = Config.GetSection("InventoryActions").GetSection("ExplosiveBarrelAction").Get<InventoryActionConfiguration.ExplosiveBarrelActionConfiguration>();
         TowerActionConfiguration = Config.GetSection("InventoryActions").GetSection("TowerAction").Get<InventoryActionConfiguration.TowerActionConfiguration>();
-        FlameTowerActionConfiguration = Config.GetSection("InventoryActions").GetSection("TowerAction").Get<InventoryActionConfiguration.TowerActionConfiguration>();
-        TeneTowerActionConfiguration = Config.GetSection("InventoryActions").GetSection("TowerAction").Get<InventoryActionConfiguration.TowerActionConfiguration>();
-        ElectricTowerActionConfiguration = Config.GetSection("InventoryActions").GetSection("TowerAction").Get<InventoryActionConfiguration.TowerActionConfiguration>();
+        FlameTowerActionConfiguration = Config.GetSection("InventoryActions").GetSection("FlameTowerAction").Get<InventoryActionConfiguration.TowerActionConfiguration>();
+        TeneTowerActionConfiguration = Config.GetSection("InventoryActions").GetSection("TeneTowerAction").Get<InventoryActionConfiguration.TowerActionConfiguration>();
+        ElectricTowerActionConfiguration = Config.GetSection("InventoryActions").GetSection("ElectricTowerAction").Get<InventoryActionConfiguration.TowerActionConfiguration>();
         GustavActionConfiguration = Config.GetSection("InventoryActions").GetSection("GustavAction").Get<InventoryActionConfiguration.GustavActionConfiguration>();
         RecycleActionConfiguration = Config.GetSection("InventoryActions").GetSection("RecycleAction").Get<InventoryActionConfiguration.RecycleActionConfiguration>();
         FlameThrowerActionConfiguration = Config.GetSection("InventoryActions").GetSection("FlameThrowerAction").Get<InventoryActionConfiguration.FlameThrowerActionConfiguration>();

@@ -81,6 +81,9 @@ public class DijkstraContinued : Updateable
             };
 
             EnsureCorrectSize(ref distData.Dist);
+            for (int x = 0; x < distData.Dist.GetLength(0); x++)
+                for (int y = 0; y < distData.Dist.GetLength(1); y++)
+                    distData.Dist[x, y] = int.MaxValue;
             distanceList.Add(distData);
         });
 

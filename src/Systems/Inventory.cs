@@ -15,7 +15,7 @@ public class Inventory
 
     public int activeIndex
     {
-        get => _activeIndex;
+        get => _activeIndex < actions.Count ? _activeIndex : 0;
         //This is to allow for proper wraparound
         set => _activeIndex = (value % actions.Count + actions.Count) % actions.Count;
     }
@@ -67,7 +67,7 @@ public class Inventory
             return null;
         }
 
-        return actions[_activeIndex];
+        return actions[activeIndex];
     }
 
     public void ShiftActive(int amount)

@@ -201,6 +201,7 @@ public class SoundSystem : Loadable, Updateable, Drawable
             {
                 STItoRemove.Add(key);
                 _soundToInstance[key].Stop();
+                _soundToInstance[key].Dispose();
             }
         }
         
@@ -305,7 +306,7 @@ public class SoundSystem : Loadable, Updateable, Drawable
                     {
                         // remove sound component, but effect isnt over (moeb still alive)
                         cmd.Remove<Sound>(entity);
-                        StopAndRemoveSoundsByEntity(parent);
+                        StopAndRemoveSoundsByEntityAndGUID(key);
                         
                         return;
                     } else if (s.ParentEntityId != null)

@@ -58,7 +58,7 @@ public class ElectricArcArchetype : Loadable
                 }
             );
 
-            if (chainCount > maxChains || !found)
+            if (chainCount >= maxChains || !found)
             {
                 break;
             }

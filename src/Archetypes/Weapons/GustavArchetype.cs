@@ -121,22 +121,24 @@ public class GustavArchetype : Loadable
 
         for (var i = 0; i < count; i++)
         {
-            var additionalX = (float)Math.Cos(deg * i / count - 15);
-            var additionalZ = (float)Math.Sin(deg * i / count - 15);
+            var additionalX = (float)Math.Cos(deg * i / count - deg / 2);
+            var additionalZ = (float)Math.Sin(deg * i / count - deg / 2);
 
-            target.X += additionalX;
-            target.Z += additionalZ;
+            var shotTarget = target;
+            shotTarget.X += additionalX;
+            shotTarget.Z += additionalZ;
 
-            var direction = target - pos;
+            var direction = shotTarget - pos;
             direction.Y = 0;
             direction.Normalize();
             direction = direction * speed;
             direction.Y = 0;
 
-            pos.Y = 0.45f;
-            pos += 1.0f/speed * direction;
+            var spawnPosition = pos;
+            spawnPosition.Y = 0.45f;
+            spawnPosition += 1.0f/speed * direction;
 
-            Console.WriteLine($"Gustav: {pos} -> {target} = {direction}");
+            Console.WriteLine($"Gustav: {spawnPosition} -> {shotTarget} = {direction}");
 
 
             var entity = wp.World.Create(
@@ -144,7 +146,7 @@ public class GustavArchetype : Loadable
         
                 new Transform
                 {
-                    Position = pos,
+                    Position = spawnPosition,
                     Scale = Vector3.One * 0.25f,
                 },
     
@@ -205,17 +207,18 @@ public class GustavArchetype : Loadable
             direction = direction * speed;
             direction.Y = 0;
 
-            pos.Y = 0.45f;
-            pos += 1.0f/speed * direction;
+            var spawnPosition = pos;
+            spawnPosition.Y = 0.45f;
+            spawnPosition += 1.0f/speed * direction;
 
-            Console.WriteLine($"Gustav: {pos} -> {target} = {direction}");
+            Console.WriteLine($"Gustav: {spawnPosition} -> {target} = {direction}");
 
             var entity = wp.World.Create(
                 NamedMesh.UntexturedCube,
         
                 new Transform
                 {
-                    Position = pos,
+                    Position = spawnPosition,
                     Scale = Vector3.One * 0.25f,
                 },
     

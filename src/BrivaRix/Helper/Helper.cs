@@ -41,9 +41,9 @@ namespace BrivaRix
         /// <returns></returns>
         public static (Quaternion, Vector3) GetRequiredThrowAngleAndVelocity(Vector3 from, Vector3 to, float distanceDampen = 1f, float maxSpeed = 10000f, float phi = 0.7853981638f)
         {   
-            float distance = Vector3.Distance(from, to);
+            float distance = Vector2.Distance(new Vector2(from.X, from.Z), new Vector2(to.X, to.Z));
             distance *= distanceDampen;
-            float y = from.Y;
+            float y = from.Y - to.Y;
             float theta = (float)System.Math.Atan2((double)(to.Z - from.Z), (double)(to.X - from.X));
 
             double cosθ = System.Math.Cos(phi);
@@ -63,9 +63,9 @@ namespace BrivaRix
             initialVelocity = (float)System.Math.Min(initialVelocity, maxSpeed);
 
             Vector3 velocityVector = new Vector3(
-                (float)(System.Math.Sin(phi) * System.Math.Cos(theta)),
-                (float)System.Math.Cos(phi),
-                (float)(System.Math.Sin(phi) * System.Math.Sin(theta))) * initialVelocity;
+                (float)(System.Math.Cos(phi) * System.Math.Cos(theta)),
+                (float)System.Math.Sin(phi),
+                (float)(System.Math.Cos(phi) * System.Math.Sin(theta))) * initialVelocity;
 
             return (Quaternion.CreateFromYawPitchRoll(theta, phi, 0), velocityVector);
         }

@@ -141,11 +141,18 @@ namespace BrivaRix
 
         private class ShowToolbar : ISection
         {
+            int scrollAtStart;
+
             public string Description => "At the bottom of the screen you have an inventory toolbar";
 
             public IInstruction[] Instructions => [
-                Instruct("Scroll through your inventory", () => Mouse.GetState().ScrollWheelValue != 0)
+                Instruct("Scroll through your inventory", () => Mouse.GetState().ScrollWheelValue != scrollAtStart)
                 ];
+
+            public void Load()
+            {
+                scrollAtStart = Mouse.GetState().ScrollWheelValue;
+            }
 
             bool ISection.EnablesInventory => true;
         }

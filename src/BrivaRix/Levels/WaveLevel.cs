@@ -250,11 +250,11 @@ namespace BrivaRix
 
             Scripts.Batch batch = waves[waveIndex].Batches[nextBatchIndex];
 
-            if (ElapsedSinceModeStart.Seconds < batch.CumulativeCooldownSeconds) // Also nicer than TotalSeconds to ensure exact spawn wait at the beginning.
+            if (ElapsedSinceModeStart.TotalSeconds < batch.CumulativeCooldownSeconds)
                 return;
 
             float difficulty = Difficulty();
-            Console.WriteLine($"elapsed since fight: {ElapsedSinceModeStart.Seconds}, batch wait: {batch.CumulativeCooldownSeconds}, spawning...");
+            Console.WriteLine($"elapsed since fight: {(int)ElapsedSinceModeStart.TotalSeconds}, batch wait: {batch.CumulativeCooldownSeconds}, spawning...");
             nextBatchIndex++;
 
             // Compute maximum x to prevent enemies to spawn somewhere weird.

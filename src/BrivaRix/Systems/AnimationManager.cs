@@ -74,7 +74,7 @@ public class AnimationManager : Loadable, Updateable
             // first, check whether the animation is finished and remove it if so
             if (IsAnimationFinished(anim))
             {
-                wp.World.Remove<Components.Rendering.AnimationComponent>(me);
+                cmd.Remove<Components.Rendering.AnimationComponent>(me);
                 return;
             }
 
@@ -90,6 +90,7 @@ public class AnimationManager : Loadable, Updateable
                 ? (anim.CurrentAnimationFrame + 1) % _animationFrames[anim.CurrentAnimation].Count
                 : Math.Min(_animationFrames[anim.CurrentAnimation].Count, (anim.CurrentAnimationFrame + 1)); // no modulo to prevent looping
         });
+        cmd.Playback(wp.World);
     }
 
     private bool IsAnimationFinished(Components.Rendering.AnimationComponent animation) => !animation.Loop && !(animation.CurrentAnimationFrame < _animationFrames[animation.CurrentAnimation].Count);

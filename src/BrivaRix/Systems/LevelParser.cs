@@ -104,7 +104,7 @@ public class LevelParser
 
 		int mapWidth = 0, mapHeight = 0, y = 0;
 
-		foreach (var line in map.Split('\n'))
+		foreach (var line in map.ReplaceLineEndings("\n").Split('\n'))
 		{
 			int x = 0;
 			foreach (char c in line)

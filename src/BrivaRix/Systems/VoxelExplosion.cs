@@ -96,7 +96,6 @@ public class VoxelExplosion : Updateable
                 // randomize the speed of each particle for a more chaotic explosion
                 float speed = random.Next(1, 5) * 0.1f;
 
-                direction = Vector3.Zero;
                 direction.Y = Math.Abs(direction.Y) * speed;
 
                 Color brown = new Color(139, 69, 19);

@@ -55,6 +55,7 @@ public class AfterWaveInfo : Entity
                 _upgradeChoices = new List<IUnlockable>();
                 _upgradeCards = new List<UpgradeCard>();
                 ClearChildren();
+                AddChild(_backgroundPanel, addToBeginning: false);
             }
         }
 
@@ -97,6 +98,7 @@ public class AfterWaveInfo : Entity
                 _upgradeChoices = new List<IUnlockable>();
                 _upgradeCards = new List<UpgradeCard>();
                 ClearChildren();
+                AddChild(_backgroundPanel, addToBeginning: false);
             };
             chooseButton.Anchor = Anchor.AutoCenter;
             chooseButton.SetImageSize(new Vector2(cardWidth * 0.7f, cardWidth * 0.15f));

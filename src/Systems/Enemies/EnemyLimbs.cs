@@ -70,7 +70,7 @@ public class EnemyLimbs : Updateable
             // Movement intent
             if (enemy.MovementCooldown.TryReset())
             {
-                if (pos.TaxiDistance(intent.Move) <= 1 || !OnMap(intent.Move))
+                if (pos.TaxiDistance(intent.Move) <= 1 && OnMap(intent.Move))
                 {
                     pos = intent.Move;
                 }

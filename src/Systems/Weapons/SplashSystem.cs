@@ -54,7 +54,7 @@ public class SplashSystem : Updateable {
 			int gridX = (int)tf.Position.X;
 			int gridY = (int)tf.Position.Z * wp.StateManager.State.MapDimensions.Width;
 			int index = gridX + gridY;
-			if (index < 0 || index >= waterGrid.Length) {
+			if (gridX < 0 || gridX >= wp.StateManager.State.MapDimensions.Width || index < 0 || index >= waterGrid.Length) {
 				cmd.Destroy(entity);
 				return;
 			} else if (waterGrid[gridX + gridY]) {

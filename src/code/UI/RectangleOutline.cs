@@ -27,7 +27,6 @@ public class RectangleOutline : Entity
         var size = CalcActualSizeInPixels(Size);
         destRect.Width = size.X;
         destRect.Height = size.Y;
-        Size = new Vector2(size.X, size.Y);
 
         spriteBatch.Draw(Resources.Instance.WhiteTexture, destRect, FillColor);
 
@@ -37,16 +36,16 @@ public class RectangleOutline : Entity
     private void DrawOutline(SpriteBatch spriteBatch, Rectangle rect)
     {
         // Draw top
-        spriteBatch.Draw(Resources.Instance.WhiteTexture, new Rectangle(rect.X - BorderWidth, rect.Y - BorderWidth, (int)Size.X + 2 * BorderWidth, BorderWidth), OutlineColor);
+        spriteBatch.Draw(Resources.Instance.WhiteTexture, new Rectangle(rect.X - BorderWidth, rect.Y - BorderWidth, rect.Width + 2 * BorderWidth, BorderWidth), OutlineColor);
 
         // Draw left
-        spriteBatch.Draw(Resources.Instance.WhiteTexture, new Rectangle(rect.X - BorderWidth, rect.Y - BorderWidth, BorderWidth, (int)Size.Y + 2 * BorderWidth), OutlineColor);
+        spriteBatch.Draw(Resources.Instance.WhiteTexture, new Rectangle(rect.X - BorderWidth, rect.Y - BorderWidth, BorderWidth, rect.Height + 2 * BorderWidth), OutlineColor);
 
         // Draw Bottom
-        spriteBatch.Draw(Resources.Instance.WhiteTexture, new Rectangle(rect.X - BorderWidth, rect.Y + (int)Size.Y, (int)Size.X + 2 * BorderWidth, BorderWidth), OutlineColor);
+        spriteBatch.Draw(Resources.Instance.WhiteTexture, new Rectangle(rect.X - BorderWidth, rect.Y + rect.Height, rect.Width + 2 * BorderWidth, BorderWidth), OutlineColor);
 
         // Draw Right
-        spriteBatch.Draw(Resources.Instance.WhiteTexture, new Rectangle(rect.X + (int) Size.X, rect.Y - BorderWidth, BorderWidth, (int)Size.Y + 2 * BorderWidth), OutlineColor);
+        spriteBatch.Draw(Resources.Instance.WhiteTexture, new Rectangle(rect.X + rect.Width, rect.Y - BorderWidth, BorderWidth, rect.Height + 2 * BorderWidth), OutlineColor);
     }
 
     public override void Update(ref Entity targetEntity, ref Entity dragTargetEntity, ref bool wasEventHandled, Point scrollVal)

@@ -18,7 +18,7 @@ namespace BrivaRix.Components.Hitpoints
         /// <returns></returns>
         public bool IsVisible(Health health)
         {
-            int threshold = health.Max/NumCubes*Position;
+            int threshold = health.Max*Position/NumCubes;
             return health.Current > threshold;
         }
     }

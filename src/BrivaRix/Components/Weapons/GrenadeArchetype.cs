@@ -54,7 +54,7 @@ namespace BrivaRix.Components.Weapons
                 new Gravity(),
                 new Forces(),
                 new Inertia(gs.InitialVelocity),
-                new Bouncy { StickOnLanding = true },
+                new Bouncy { StickOnLanding = gs.StickOnLanding },
                 new Damage { TargetType = gs.DamageTargetType },
                 new Bomb
                 {

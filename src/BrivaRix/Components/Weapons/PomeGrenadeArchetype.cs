@@ -46,7 +46,6 @@ namespace BrivaRix.Components.Weapons
                     Velocity = velocity.Item2,
                 },
                 new PomeGrenade(),
-                new Damage { TargetType = DamageTargetType.EnemyAndProp },
                 new TimeAlive(),
                 new TimeOfDeath(5000),
                 new Blink

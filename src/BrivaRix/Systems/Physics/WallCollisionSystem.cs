@@ -114,16 +114,16 @@ public class WallCollisionSystem : FastUpdateable
                     {
                         ref Inertia inertia = ref e.Get<Inertia>();
                         float dot = Vector3.Dot(normal3, inertia.Velocity);
-                        if(dot > 0)
-                            inertia.Velocity += dot * normal3;
+                        if(dot < 0)
+                            inertia.Velocity -= dot * normal3;
                     }
 
                     if (e.Has<Forces>())
                     {
                         ref Forces forces = ref e.Get<Forces>();
                         float dot = Vector3.Dot(normal3, forces.Force);
-                        if(dot > 0)
-                            forces.Force += dot * normal3;
+                        if(dot < 0)
+                            forces.Force -= dot * normal3;
                     }
                 }
             }

@@ -1245,16 +1245,16 @@ namespace BrivaRix.Scripts
                     new Health(25)
                     );
 
-                void SetAll(ref Transform tf, ref NamedMesh nm)
+                void SetAll(ref Transform tf, ref AliveDeadMesh nm)
                 {
-                    if(nm == NamedMesh.Palmtree && tf.Position.Y > -1)
+                    if(nm.Alive == NamedMesh.Palmtree && tf.Position.Y > -1)
                     {
                         tf.Position.Y = -1;
                     }
                 }
 
-                var query = new QueryDescription().WithAll<Transform, NamedMesh>();
-                worldProvider.World.Query(in query, (Entity e, ref Transform tf, ref NamedMesh nm) => SetAll(ref tf, ref nm));
+                var query = new QueryDescription().WithAll<Transform, AliveDeadMesh>();
+                worldProvider.World.Query(in query, (Entity e, ref Transform tf, ref AliveDeadMesh nm) => SetAll(ref tf, ref nm));
 
             }
         }

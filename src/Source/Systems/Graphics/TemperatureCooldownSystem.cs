@@ -25,7 +25,7 @@ public class TemperatureCooldownSystem : Updateable
             {
                 return;
             }
-            int deadAt = (int)((float)(ta.Millis - tc.CooldownTimeInMs) / (float)tod.DeadAt);
+            float deadAt = (float)(ta.Millis - tc.CooldownTimeInMs) / (float)(tod.DeadAt - tc.CooldownTimeInMs);
             mc.EmissiveIntensity = MathHelper.Lerp(tc.InitialEmission, 0, deadAt);
         });
     }

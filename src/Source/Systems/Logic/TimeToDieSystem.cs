@@ -32,6 +32,7 @@ public class TimeToDieSystem : Updateable
         wp.World.Add(in noTimeAlive, new TimeAlive());
 
 
+        var explode = new List<(Vector3, NamedMesh)>();
         var query = new QueryDescription().WithAll<TimeAlive, TimeOfDeath>();
         wp.World.Query(query, (Entity entity, ref TimeAlive ta, ref TimeOfDeath tod) =>
         {
@@ -42,11 +43,15 @@ public class TimeToDieSystem : Updateable
 
             if (entity.Has<Hitpoint>() && entity.Has<NamedMesh>())
             {
-                ExplodeMesh(entity.Get<Transform>().Position, entity.Get<NamedMesh>());
+                explode.Add((entity.Get<Transform>().Position, entity.Get<NamedMesh>()));
             }
             cmd.Destroy(entity);
         });
         cmd.Playback(wp.World);
+        foreach (var (pos, nm) in explode)
+        {
+            ExplodeMesh(pos, nm);
+        }
     }
 
     private void ExplodeMesh(Vector3 pos, NamedMesh nm)
@@ -102,7 +107,7 @@ public class TimeToDieSystem : Updateable
             ) * velocity;
 
             velocityXYZ.X += (float)(random.NextDouble() * 1 - 0.5) * 5;
-            velocityXYZ.Y = (float)(random.NextDouble() * 1 - 0.5) * 5;
+            velocityXYZ.Y += (float)(random.NextDouble() * 1 - 0.5) * 5;
             velocityXYZ.Z += (float)(random.NextDouble() * 1 - 0.5) * 5;
 
             wp.World.Create(NamedMesh.UntexturedCube, new Transform { Position = voxelPos, Scale = Vector3.One * voxelSize }, new MeshColor(new Color(R, G, B)), new TimeOfDeath { DeadAt = random.Next(100, 1000) }, new TimeAlive{}, new Forces(), new Inertia{Velocity = velocityXYZ}, new Vanish(Vector3.One * voxelSize));

@@ -32,7 +32,7 @@ public class Walkable : Updateable
     public void Update(GameTime gt)
     {
         MapDimensions md = wp.StateManager.State.MapDimensions;
-        if (walkable == null || walkable.GetLength(0) < md.Width || walkable.GetLength(1) < md.Height)
+        if (walkable == null || walkable.GetLength(0) != md.Width || walkable.GetLength(1) != md.Height)
         {
             walkable = new bool[md.Width, md.Height];
         }

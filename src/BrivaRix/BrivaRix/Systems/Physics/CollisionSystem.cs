@@ -29,7 +29,7 @@ public class CollisionSystem : FastUpdateable
     {
         pos /= BUCKET_DIAMETER;
         pos.Round();
-        return new GridPosition((int)pos.X, (int)pos.Y);
+        return new GridPosition((int)pos.X, (int)pos.Z);
     }
 
     private List<(Entity entity, Transform tf, Collider c, Forces force)>

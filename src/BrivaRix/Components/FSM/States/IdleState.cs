@@ -33,7 +33,7 @@ namespace BrivaRix.Components.FSM.States
         public void Execute(Entity entity, GameTime gameTime, CommandBuffer cmd)
         {
             // Update the time in state
-            this.TimeInStateInMs += gameTime.ElapsedGameTime.Milliseconds;
+            this.TimeInStateInMs += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
 
             Console.WriteLine("Executing Idle State");
         }
@@ -71,7 +71,7 @@ namespace BrivaRix.Components.FSM.States
         public void Execute(Entity entity, GameTime gameTime, CommandBuffer cmd)
         {
             // Update the time in state
-            this.TimeInStateInMs += gameTime.ElapsedGameTime.Milliseconds;
+            this.TimeInStateInMs += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
 
             Console.WriteLine("Executing Idle State");
         }

@@ -30,7 +30,7 @@ namespace BrivaRix.Systems.Camera
         // For float tracks, if LookAt values are set, compute angle based on TrackType.
         public T Evaluate(float time, Vector3 cameraPosition)
         {
-            float t = MathHelper.Clamp((time - StartTime) / Duration, 0f, 1f);
+            float t = Duration > 0 ? MathHelper.Clamp((time - StartTime) / Duration, 0f, 1f) : 1f;
             if (typeof(T) == typeof(Vector3))
             {
                 if (IsBezier)

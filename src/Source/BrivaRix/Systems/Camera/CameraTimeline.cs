@@ -18,11 +18,8 @@ namespace BrivaRix.Systems.Camera
                     return keyframe.Evaluate(time, cameraPosition);
                 }
             }
-            if (Keyframes.Count > 0 && time > Keyframes[^1].EndTime)
-            {
-                return Keyframes[^1].EndValue;
-            }
-            return default(T);
+            var held = Keyframes.LastOrDefault(keyframe => keyframe.EndTime < time) ?? Keyframes.FirstOrDefault();
+            return held == null ? default(T) : held.Evaluate(time, cameraPosition);
         }
     }
 }

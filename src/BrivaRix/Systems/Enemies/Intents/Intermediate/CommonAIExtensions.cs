@@ -87,9 +87,9 @@ namespace BrivaRix.Systems.Enemies.Intents.Intermediate
             void FindClosestTower(Entity entity, ref TurretIntent a, ref Transform transform)
             {
                 var distanceToEnemy = Vector2.Distance(transform.Position.XZ(), enemyPosition);
-                if (distanceToEnemy < smallestWallDistance)
+                if (distanceToEnemy < smallestTowerDistance)
                 {
-                    smallestWallDistance = distanceToEnemy;
+                    smallestTowerDistance = distanceToEnemy;
                     closestTowerPosition = transform.Position.XZ();
                 }
             }
@@ -98,10 +98,10 @@ namespace BrivaRix.Systems.Enemies.Intents.Intermediate
             {
                 var distanceToEnemy = Vector2.Distance(transform.Position.XZ(), enemyPosition);
 
-                if (distanceToEnemy < smallestTowerDistance)
+                if (distanceToEnemy < smallestWallDistance)
                 {
-                    smallestTowerDistance = distanceToEnemy;
-                    closestTowerPosition = transform.Position.XZ();
+                    smallestWallDistance = distanceToEnemy;
+                    closestWallPosition = transform.Position.XZ();
                 }
             }
 
@@ -151,9 +151,9 @@ namespace BrivaRix.Systems.Enemies.Intents.Intermediate
                 ili.AttackIntent.TargetPosition = new Vector3(directEnemyTargetPosition.X, 0, directEnemyTargetPosition.Y);
                 ili.AttackIntent.WeaponType = weaponType;
             }
-            ili.AttackIntent.Ready = exitLoopEarly;
+            ili.AttackIntent.Ready = exitLoopEarly && directEnemyTargetPosition != Vector2.Zero;
 
-            return exitLoopEarly;
+            return ili.AttackIntent.Ready;
         }
     }
 }

@@ -126,7 +126,7 @@ namespace BrivaRix.Systems.Enemies.Intents.Intermediate
                         new LightBlink { IntervalInMs = 500, MaxIntensity = 2f, MinIntensity = 0f }
                     );
 
-                    entity.Add(new Sound()
+                    cmd.Add(entity, new Sound()
                     {
                         SoundEffect = SoundEffectEnum.GiorgioBeeping,
                         Is3D = true,
