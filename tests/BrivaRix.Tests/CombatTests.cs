@@ -1,3 +1,4 @@
+using System.Reflection;
 using Arch.Core.Extensions;
 using BrivaRix.Components;
 using BrivaRix.Components.Enemies;
@@ -11,6 +12,7 @@ using BrivaRix.Systems;
 using BrivaRix.Systems.Turrets;
 using BrivaRix.Systems.Weapons;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Xunit;
 
 namespace BrivaRix.Tests;
@@ -225,5 +227,66 @@ public class CombatTests(GameFixture game) : LevelTest(game)
         Assert.NotEmpty(With<Impact>());
         Wp.StateManager.BuildInventory();
         Assert.Contains(slimenade, Wp.StateManager.State.AttackInventory.actions);
+    }
+
+    [Fact]
+    public void AToolbarRefilledWithFewerItemsStillHasAnActiveItem()
+    {
+        var inventory = new Systems.Inventory(15);
+        var actions = Wp.InventoryActions.Actions.Values.Take(3).ToList();
+        actions.ForEach(inventory.AddItem);
+        inventory.activeIndex = 2;
+        inventory.Clear();
+        inventory.AddItem(actions[0]);
+        Assert.Equal(0, inventory.activeIndex);
+        Assert.Same(actions[0], inventory.ActiveAction());
+    }
+
+    [Fact]
+    public void AToolbarSlotOutlineKeepsItsSizeRelativeToItsParent()
+    {
+        var parent = new GeonBit.UI.Entities.Entity(new Vector2(200, 100), GeonBit.UI.Entities.Anchor.TopLeft);
+        var outline = new BrivaRix.UI.RectangleOutline(new Vector2(0.5f, 0.5f), GeonBit.UI.Entities.Anchor.Center, Vector2.Zero);
+        parent.AddChild(outline);
+        GeonBit.UI.UserInterface.Active.AddEntity(parent);
+        try
+        {
+            GeonBit.UI.UserInterface.Active.Draw(Wp.SpriteBatch);
+            parent.Size = new Vector2(400, 200);
+            GeonBit.UI.UserInterface.Active.Draw(Wp.SpriteBatch);
+            Assert.Equal(new Point(200, 100), outline.CalcDestRect().Size);
+        }
+        finally
+        {
+            GeonBit.UI.UserInterface.Active.RemoveEntity(parent);
+        }
+    }
+
+    [Fact]
+    public void AFinishedSoundStopsAloneAndTheSoundsOfAGoneEntityAreReleased()
+    {
+        LoadLevel01();
+        var sounds = new SoundSystem(Wp);
+        sounds.LoadContent(Wp.Content);
+        var instances = (Dictionary<Tuple<int, Guid>, SoundEffectInstance>)typeof(SoundSystem).GetField("_soundToInstance", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(sounds)!;
+        var parent = Wp.World.Create(new SoundSystemTrack());
+        Arch.Core.Entity Play(bool looping) => Wp.World.Create(new Sound { SoundEffect = SoundEffectEnum.AmbientWavesCrashing, PlayEffect = true, Looping = looping, ParentEntityId = parent.Id });
+        var waves = Play(true);
+        var shot = Play(false);
+        SoundEffectInstance Instance(Arch.Core.Entity e) => instances[Tuple.Create(parent.Id, e.Get<Sound>().UniqueSoundId!.Value)];
+
+        sounds.Update(T(0));
+        var wave = Instance(waves);
+        var finished = Instance(shot);
+        finished.Stop();
+        sounds.Update(T(0));
+        Assert.True(finished.IsDisposed);
+        Assert.Same(wave, Instance(waves));
+        Assert.Equal(SoundState.Playing, wave.State);
+
+        Wp.World.Destroy(waves);
+        Wp.World.Destroy(parent);
+        sounds.Update(T(0));
+        Assert.True(wave.IsDisposed);
     }
 }

@@ -8,6 +8,8 @@ using BrivaRix.Components.Physics;
 using BrivaRix.Components.Rendering;
 using BrivaRix.Inventory;
 using BrivaRix.Systems;
+using BrivaRix.Systems.Camera;
+using BrivaRix.UI;
 using BrivaRix.Systems.Hitpoints;
 using BrivaRix.Systems.Weapons;
 using Microsoft.Xna.Framework;
@@ -179,5 +181,62 @@ public class LevelTests(GameFixture game) : GameTest(game)
         Assert.Equal(welcome, tutorial.CurrentText);
         Press(Keys.E);
         Assert.Equal("You can control the characters movement with the WASD keys\nPress [W] to walk up\nPress [A] to walk left\nPress [S] to walk down\nPress [D] to walk right", tutorial.CurrentText);
+    }
+
+    [Fact]
+    public void ABatchDueAMinuteOrMoreIntoTheFightStillSpawns()
+    {
+        var level = LoadLevel01();
+        var wave = level.CurrentWave;
+        wave.Batches[1].CumulativeCooldownSeconds = 61;
+        Advance(level, 45);
+        Advance(level, 3);
+        int first = wave.Batches[0].Enemies.Count;
+        Advance(level, 60.9);
+        Assert.Equal(first, With<Enemy>().Count);
+        Advance(level, 0.2);
+        Assert.Equal(first + wave.Batches[1].Enemies.Count, With<Enemy>().Count);
+    }
+
+    [Fact]
+    public void TheUnlockScreenKeepsItsDimBackgroundAfterACardIsChosen()
+    {
+        var level = LoadLevel01();
+        var info = new AfterWaveInfo(Wp, level);
+        var children = typeof(GeonBit.UI.Entities.Entity).GetField("Children", BindingFlags.NonPublic | BindingFlags.Instance)!;
+        List<GeonBit.UI.Entities.Entity> Children(GeonBit.UI.Entities.Entity e) => (List<GeonBit.UI.Entities.Entity>)children.GetValue(e)!;
+        void Update()
+        {
+            GeonBit.UI.Entities.Entity target = null!, drag = null!;
+            bool handled = false;
+            info.Update(ref target, ref drag, ref handled, Point.Zero);
+        }
+
+        Update();
+        var background = Children(info)[0];
+        var choose = Children(Children(info)[1]).OfType<ImageButton>().Single();
+        choose.OnClick(choose);
+        Update();
+        Assert.Same(background, Children(info)[0]);
+        Assert.IsType<UpgradeCard>(Children(info)[1]);
+    }
+
+    [Fact]
+    public void ThePalmTreesOfTheSceneryStandLoweredIntoTheSand()
+    {
+        LoadLevel01();
+        var palms = With<AliveDeadMesh>().Where(e => e.Get<AliveDeadMesh>().Alive == NamedMesh.Palmtree).ToList();
+        Assert.NotEmpty(palms);
+        Assert.All(palms, p => Assert.True(p.Get<Transform>().Position.Y <= -1));
+    }
+
+    [Fact]
+    public void ACinematicAngleEndingOnALookAtKeepsFacingItsTargetAfterwards()
+    {
+        var yaw = new CameraTimeline<float>();
+        yaw.Keyframes.Add(new CameraKeyframe<float> { StartTime = 0, EndTime = 1, EndLookAt = new Vector3(10, 0, 0), TrackType = CameraTrackType.Yaw });
+        float facing = yaw.Evaluate(1, Vector3.Zero);
+        Assert.Equal(-MathHelper.PiOver2, facing, 4);
+        Assert.Equal(facing, yaw.Evaluate(2, Vector3.Zero));
     }
 }

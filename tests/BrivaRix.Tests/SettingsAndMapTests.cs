@@ -2,6 +2,7 @@ using System.Reflection;
 using Arch.Core;
 using Arch.Core.Extensions;
 using BrivaRix.Components;
+using BrivaRix.Components.Turrets;
 using BrivaRix.Inventory;
 using BrivaRix.Systems;
 using BrivaRix.Systems.Camera;
@@ -79,5 +80,24 @@ public class SettingsAndMapTests(GameFixture game) : GameTest(game)
             Wp.Config["Debug:FPS"] = "false";
             ((List<Updateable>)typeof(SystemTimeMeasure<Updateable>).GetField("systems", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(Wp.UpdateSystems)!).Remove(camera);
         }
+    }
+
+    [Fact]
+    public void EachTowerKindReadsItsOwnSection()
+    {
+        var state = StateFromDefaults(("InventoryActions:FlameTowerAction:BuildCost", "7"), ("InventoryActions:TeneTowerAction:Available", "true"));
+        Assert.Equal("7", ((InventoryLabel)Wp.InventoryActions.Actions[nameof(FlameTowerInventoryAction)]).Label);
+        Assert.Contains(state.BuildInventory.actions, a => a is TeneTurretInventoryAction);
+        Assert.DoesNotContain(state.BuildInventory.actions, a => a.GetType() == typeof(TurretInventoryAction));
+    }
+
+    [Fact]
+    public void ALevelFileWithWindowsLineEndsLoads()
+    {
+        Wp.LoadLevel(Wp.Levels[0]);
+        LevelParser.ClearWorld(Wp);
+        LevelParser.ParseAndSpawnIntoWorld("w.\r\n.t\r\n", 0, Wp);
+        Assert.Equal(new GridPosition(0, 0), Assert.Single(With<Wall>()).Get<GridPosition>());
+        Assert.Equal(new GridPosition(1, 1), Assert.Single(With<Turret>()).Get<GridPosition>());
     }
 }

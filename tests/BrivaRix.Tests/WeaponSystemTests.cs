@@ -2,6 +2,9 @@ using Arch.Core.Extensions;
 using BrivaRix.Archetype;
 using BrivaRix.Components;
 using BrivaRix.Components.Hitpoints;
+using BrivaRix.Components.Physics;
+using BrivaRix.Components.Rendering;
+using BrivaRix.Components.Time;
 using BrivaRix.Components.Turrets;
 using BrivaRix.Scripts;
 using BrivaRix.Systems;
@@ -31,6 +34,14 @@ public class WeaponSystemTests(GameFixture game) : GameTest(game)
         Assert.True(near.Get<Health>().Current < near.Get<Health>().Max);
         Assert.Equal(far.Get<Health>().Max, far.Get<Health>().Current);
         Assert.Empty(With<Bomb>());
+
+        var player = With<Player>().Single();
+        var at = player.Get<Transform>().Position;
+        var thrown = Wp.Archetype.PomeGrenade.Create(at + new Vector3(2, 0, 0), at, Color.Purple, DamageTargetType.Player);
+        Run(50);
+        thrown.Get<Transform>().Position = new Vector3(at.X, 0, at.Z);
+        Run(100);
+        Assert.True(player.Get<Health>().Current < player.Get<Health>().Max);
     }
 
     [Fact]
@@ -78,5 +89,63 @@ public class WeaponSystemTests(GameFixture game) : GameTest(game)
         Assert.Contains(new Vector3Int(-5, -5, -5), voxels.Keys);
         Assert.Equal(new SixLabors.ImageSharp.PixelFormats.Rgba32(204, 204, 204), voxels[new Vector3Int(-5, -5, -5)]);
         Assert.Null(voxelizer.GetVoxels(Path.Combine(Game.Folder, "Content/Models/missing_0.fbx")));
+    }
+
+    [Fact]
+    public void AThrowFromAboveAtAnyAngleComesDownOnItsTarget()
+    {
+        var from = new Vector3(0, 3, 0);
+        var to = new Vector3(8, 1, 6);
+        foreach (float phi in new[] { MathHelper.PiOver4, MathHelper.Pi / 3 })
+        {
+            var (_, v) = Helper.GetRequiredThrowAngleAndVelocity(from, to, phi: phi);
+            float across = new Vector2(v.X, v.Z).Length();
+            float time = new Vector2(to.X - from.X, to.Z - from.Z).Length() / across;
+            Assert.Equal(phi, MathF.Atan2(v.Y, across), 3);
+            Assert.Equal(to.Y, from.Y + v.Y * time - 9.81f / 2 * time * time, 3);
+        }
+    }
+
+    [Fact]
+    public void GustavsArcShotsFanOutFromOneUnitBesideTheShooter()
+    {
+        Wp.LoadLevel(Wp.Levels[0]);
+        var from = new Vector3(20, 0, 20);
+        var target = new Vector3(30, 0, 20);
+        var earlier = With<Projectile>().ToHashSet();
+        Wp.Archetype.Gustav.CreateArcShot(from, target);
+        Wp.Archetype.Gustav.CreateArcBounceShot(from, target);
+        var shots = With<Projectile>().Where(e => !earlier.Contains(e)).ToList();
+        Assert.Equal(15, shots.Count);
+        Assert.All(shots, s => Assert.Equal(1f, Vector2.Distance(new Vector2(from.X, from.Z), new Vector2(s.Get<Transform>().Position.X, s.Get<Transform>().Position.Z)), 4));
+
+        var expected = Enumerable.Range(0, 5).Select(i => MathHelper.ToRadians(30) * i / 5 - MathHelper.ToRadians(15))
+            .Select(a => Vector3.Normalize(target + new Vector3(MathF.Cos(a), 0, MathF.Sin(a)) - from)).Select(d => MathF.Atan2(d.Z, d.X));
+        var fan = shots.Where(s => s.Get<Inertia>().Velocity.Length() > 40).Select(s => MathF.Atan2(s.Get<Inertia>().Velocity.Z, s.Get<Inertia>().Velocity.X));
+        Assert.Equal(expected.Order().Select(a => MathF.Round(a, 4)), fan.Order().Select(a => MathF.Round(a, 4)));
+    }
+
+    [Fact]
+    public void AGroundShockThrowsItsDebrisUpAndOut()
+    {
+        Wp.LoadLevel(Wp.Levels[0]);
+        Wp.World.Create(NamedMesh.UntexturedCube, new GroundShock { MinRadius = 1, MaxRadius = 3 }, new Transform(new Vector3(20, 0, 20)));
+        var earlier = With<ParticleEffect>().ToHashSet();
+        new VoxelExplosion(Wp).Update(At(0, 0.1));
+        var debris = With<ParticleEffect>().Where(e => !earlier.Contains(e)).Select(e => e.Get<ParticleEffect>().VelocityVector).ToList();
+        Assert.NotEmpty(debris);
+        Assert.All(debris, v => Assert.True(v.Y >= 0 && v.Length() > 0, $"{v}"));
+    }
+
+    [Fact]
+    public void AFlameCoolsDownEvenlyFromItsCooldownTimeToItsEnd()
+    {
+        Wp.LoadLevel(Wp.Levels[0]);
+        var earlier = With<TemperatureCooldown>().ToHashSet();
+        Wp.Archetype.Flame.Create(new Vector3(20, 1, 20), count: 1, ttl: 1000);
+        var flame = With<TemperatureCooldown>().Single(e => !earlier.Contains(e));
+        flame.Get<TimeAlive>().Millis = 700;
+        Registered<TemperatureCooldownSystem>().Update(At(0));
+        Assert.Equal(0.25f, flame.Get<MeshColor>().EmissiveIntensity, 3);
     }
 }
