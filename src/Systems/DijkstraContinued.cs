@@ -204,7 +204,7 @@ public class DijkstraContinued : Updateable
     }
 
     //Implements the basic dijkstra algorithm. the result is stored in the outDists array.. the magnitude and direction of each tile is tared by the badness image.
-    void CalculateDistances(MapDimensions dims, GridPosition src, int[,] badness, int[,] outDists)
+    public void CalculateDistances(MapDimensions dims, GridPosition src, int[,] badness, int[,] outDists)
     {
         var pq = _pq;
         var deltas = _deltas;

@@ -72,36 +72,7 @@ public abstract class EnemyBrainBase : Updateable
         }
 
         DecideBadness(badness);
-
-        for (int x = 0; x < mapDimensions.Width; x++)
-        {
-            for (int y = 0; y < mapDimensions.Height; y++)
-            {
-                dist[x, y] = int.MaxValue;
-            }
-        }
-
-        var queue = new PriorityQueue<GridPosition, int>();
-        dist[target.X, target.Y] = 0;
-        queue.Enqueue(target, 0);
-        while (queue.TryDequeue(out GridPosition pos, out int d))
-        {
-            if (d > dist[pos.X, pos.Y])
-                continue;
-
-            for (int i = -1; i <= 1; i++)
-            {
-                for (int j = -1; j <= 1; j++)
-                {
-                    GridPosition n = new GridPosition(pos.X + i, pos.Y + j);
-                    if (PossibleMovement(i, j) && mapDimensions.Contains(n) && d + badness[n.X, n.Y] < dist[n.X, n.Y])
-                    {
-                        dist[n.X, n.Y] = d + badness[n.X, n.Y];
-                        queue.Enqueue(n, dist[n.X, n.Y]);
-                    }
-                }
-            }
-        }
+        wp.DijkstraContinued.CalculateDistances(mapDimensions, target, badness, dist);
     }
 
     private GridPosition NextPosition(GridPosition pos)
