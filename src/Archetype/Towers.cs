@@ -115,7 +115,7 @@ public class TowerArchetype : Loadable
 
     public void CreateTeneTurret(GridPosition pos, int cost)
     {
-        var stats = wp.StateManager.State.Stats.TowerStats((int)StructureData.Type.Flamethrower);
+        var stats = wp.StateManager.State.Stats.TowerStats((int)StructureData.Type.Tene);
 
         var world = wp.World;
         var entity = world.Create(
@@ -151,7 +151,7 @@ public class TowerArchetype : Loadable
 
     public void CreateElectricTurret(GridPosition pos, int cost, float cooldownSeconds = 2)
     {
-        var stats = wp.StateManager.State.Stats.TowerStats((int)StructureData.Type.Flamethrower);
+        var stats = wp.StateManager.State.Stats.TowerStats((int)StructureData.Type.Electric);
 
         var world = wp.World;
         var entity = world.Create(

@@ -34,6 +34,8 @@ public static class StructureData
     {
         Turret,
         Flamethrower,
+        Tene,
+        Electric,
     }
 }
 

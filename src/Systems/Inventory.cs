@@ -17,7 +17,7 @@ public class Inventory
     {
         get => _activeIndex < actions.Count ? _activeIndex : 0;
         //This is to allow for proper wraparound
-        set => _activeIndex = (value % actions.Count + actions.Count) % actions.Count;
+        set => _activeIndex = actions.Count == 0 ? 0 : (value % actions.Count + actions.Count) % actions.Count;
     }
 
     private float interactionRadius;

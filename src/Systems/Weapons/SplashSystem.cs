@@ -14,6 +14,7 @@ public class SplashSystem : Updateable {
 	private WorldProvider wp;
 	private CommandBuffer cmd;
 	private bool[] waterGrid = null;
+	private List<Action> splashes = new();
 
 	public SplashSystem(WorldProvider wp) {
 		this.wp = wp;
@@ -47,6 +48,8 @@ public class SplashSystem : Updateable {
 		wp.World.Query<Transform, ParticleEffect>(in query, HandleParticle);
 
 		cmd.Playback(wp.World, true);
+		splashes.ForEach(create => create());
+		splashes.Clear();
 	}
 
 	private void HandleParticle(Entity entity, ref Transform tf, ref ParticleEffect pe) {
@@ -113,7 +116,7 @@ public class SplashSystem : Updateable {
 							
 							count += 1;
 							Vector3 velocity = Helper.GetDistanceAndVelocity(center, splashAround, angularFrequency).Item2;
-							wp.World.Create(NamedMesh.UntexturedCube, 
+							splashes.Add(() => wp.World.Create(NamedMesh.UntexturedCube, 
 								new Transform() {Scale = new Vector3(scale, scale, scale), Position = center},
 								new MeshColor() { Color = color },
 								new TimeAlive(),
@@ -121,7 +124,7 @@ public class SplashSystem : Updateable {
 								new Bouncy() { AllowFallThrough = true },
 								new Forces(),
 								new Gravity(),
-								new Inertia() { Velocity = velocity });
+								new Inertia() { Velocity = velocity }));
 						}
 					}
 				}

@@ -12,6 +12,7 @@ namespace BrivaRix.Systems.Hitpoints
     {
         private WorldProvider wp;
         private CommandBuffer cmd; // used to avoid modifying entities while its being iterated
+        private List<Action> deathSounds = new();
 
         public Coroner(WorldProvider wp)
         {
@@ -35,19 +36,21 @@ namespace BrivaRix.Systems.Hitpoints
                             {
                                 // SOUND: enemy death (override previous)
                                 Vector3 enemyPos = entity.Get<Transform>().Position;
-                                wp.World.Create(new Sound
+                                deathSounds.Add(() => wp.World.Create(new Sound
                                 {
                                     SoundEffect = SoundEffectEnum.EnemyDead,
                                     PlayEffect = true,
                                     PitchRandomVariation = new(-0.1f, 0.1f),
                                     Is3D = true,
                                     SourcePosition = new(enemyPos.X, enemyPos.Y, enemyPos.Z),
-                                });
+                                }));
                             }
                         }
                     }
                 );
                 cmd.Playback(wp.World);
+                deathSounds.ForEach(create => create());
+                deathSounds.Clear();
             }
 
             // mark children to be removed/killed
