@@ -12,9 +12,9 @@ using BrivaRix.Scripts;
 
 public class Level01 : WaveLevel
 {
-    private WorldProvider gv;
+    private WorldProvider wp;
 
-    public Level01(WorldProvider wp) : base(wp) { gv = wp; }
+    public Level01(WorldProvider wp) : base(wp) { this.wp = wp; }
 
     private List<Wave> waves;
     private int buildTime = 45;
@@ -239,8 +239,8 @@ public class Level01 : WaveLevel
 
     protected override void LoadModels()
     {
-        new LevelLoader(gv).LoadLevel(1);
-        TalderioPlayground.DoStuff(gv);
+        new LevelLoader(wp).LoadLevel(1);
+        TalderioPlayground.DoStuff(wp);
     }
 
     public override int InitialCurrency => 30;
