@@ -328,8 +328,8 @@ namespace BrivaRix
 		protected override void Update(GameTime gameTime)
 		{
 			gameTime = new GameTime(gameTime.TotalGameTime, gameTime.ElapsedGameTime);
-			var viewport = worldProvider.InputManager.GetViewportKeyboardState();
-			var oldViewport = worldProvider.InputManager.GetPreviousViewportKeyboardState();
+			var keyboard = worldProvider.InputManager.GetViewportKeyboardState();
+			var oldKeyboard = worldProvider.InputManager.GetPreviousViewportKeyboardState();
 			Point? mouseCenter = null;
 
 			if (worldProvider.StateManager.State.UIState == UIState.Paused)
@@ -369,7 +369,7 @@ namespace BrivaRix
 					{
 						IsMouseVisible = false;
 						Viewport viewPort = worldProvider.GraphicsDevice.Viewport;
-						if (worldProvider.StateManager.IsPaused() || viewport.IsKeyDown(Keys.Tab))
+						if (worldProvider.StateManager.IsPaused() || keyboard.IsKeyDown(Keys.Tab))
 						{
 							IsMouseVisible = true;
 						}
@@ -404,7 +404,7 @@ namespace BrivaRix
 			worldProvider.IngameUI.Update(gameTime);
 
 			if (worldProvider.InputManager.GetViewportGamePadState(0).Buttons.Back == ButtonState.Pressed 
-			|| viewport.GetKeyPressed(Keys.Escape))
+			|| keyboard.GetKeyPressed(Keys.Escape))
 			{
 				worldProvider.IngameUI.HandleEscape();
 			}
