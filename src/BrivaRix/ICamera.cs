@@ -42,8 +42,8 @@ namespace BrivaRix
             var normal = Vector4.Transform(intermediate, Matrix.Invert(ViewMatrix)).XYZ().Normalized();
             var basepos = Vector4.Transform(Vector4.UnitW, Matrix.Invert(ViewMatrix)).XYZ();
             Ray R = new Ray(basepos, normal);
-            var xxx = R.Intersects(new BoundingBox(new Vector3(-1000, -10, -1000), new Vector3(1000, 0, 1000)));
-            var p = basepos + normal * xxx;
+            var distance = R.Intersects(new BoundingBox(new Vector3(-1000, -10, -1000), new Vector3(1000, 0, 1000)));
+            var p = basepos + normal * distance;
             if (p.HasValue)
             {
                 return new Vector2(p.Value.X, p.Value.Z);
