@@ -60,7 +60,7 @@ namespace BrivaRix
             float initialVelocity = (float)System.Math.Sqrt((9.81f * distance * distance) / denominator);
 
             // Clamp the velocity to the specified maximum speed
-            initialVelocity = (float)System.Math.Min(initialVelocity, maxSpeed);
+            initialVelocity = System.Math.Min(initialVelocity, maxSpeed);
 
             Vector3 velocityVector = new Vector3(
                 (float)(System.Math.Cos(phi) * System.Math.Cos(theta)),

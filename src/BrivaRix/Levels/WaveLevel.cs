@@ -285,7 +285,7 @@ namespace BrivaRix
                     float x = wp.Util.Positions.Core.X + MathF.Cos(phi) * signed_distance;
                     float y = wp.Util.Positions.Core.Y + MathF.Sin(phi) * signed_distance;
 
-                    GridPosition pos = new GridPosition(new Vector3((float)x, 0.0f, (float)y));
+                    GridPosition pos = new GridPosition(new Vector3(x, 0.0f, y));
 
                     if (wp.FloorTiles.GetValueOrDefault(pos, FloorType.Water).IsWalkable(true))
                     {

@@ -29,7 +29,7 @@ public class CooldownOverlay: Entity
         {
             var dest = CalcDestRect();
 
-            float pctInCooldown = (float)Cooldown.Value.TimeRemaining / (float)Cooldown.Value.TimeTotal;
+            float pctInCooldown = Cooldown.Value.TimeRemaining / Cooldown.Value.TimeTotal;
 
             int widthCoord = (int) (dest.Height * pctInCooldown);
             
