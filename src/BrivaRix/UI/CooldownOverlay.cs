@@ -31,11 +31,11 @@ public class CooldownOverlay: Entity
 
             float pctInCooldown = Cooldown.Value.TimeRemaining / Cooldown.Value.TimeTotal;
 
-            int widthCoord = (int) (dest.Height * pctInCooldown);
+            int overlayHeight = (int) (dest.Height * pctInCooldown);
             
-            int top = dest.Height - widthCoord;
+            int top = dest.Height - overlayHeight;
 
-            Rectangle rect = new Rectangle(dest.X, dest.Y + top, dest.Width, widthCoord);
+            Rectangle rect = new Rectangle(dest.X, dest.Y + top, dest.Width, overlayHeight);
 
             spriteBatch.Draw(GeonBit.UI.Resources.Instance.WhiteTexture, rect, FillColor);
         }
