@@ -75,7 +75,7 @@ public class Stats
 
     public DefensiveStructureConfiguration SimpleTurretStats()
     {
-        return TowerStats(0);
+        return TowerStats((int)StructureData.Type.Turret);
     }
 
     public void EnableAllInventoryActions()
