@@ -15,8 +15,7 @@ namespace BrivaRix
         public Vector3 Position { get; }
         public Vector2 WorldToScreen(Vector2 world)
         {
-            Vector3 v = new Vector3(world.X, 0, world.Y);
-            return WorldToScreen(v);
+            return WorldToScreen(new Vector3(world.X, 0, world.Y));
         }
         public Vector2 WorldToScreen(Vector3 world)
         {

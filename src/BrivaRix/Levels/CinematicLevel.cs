@@ -1458,8 +1458,7 @@ public class CinematicLevel : ILevel, Updateable
             wp.FloorTiles.Add(new GridPosition(x, y), FloorType.Sand);
         }
 
-        LevelLoader loader = new LevelLoader(wp);
-        loader.LoadLevel(1);
+        new LevelLoader(wp).LoadLevel(1);
         
         TalderioPlayground.DoStuff(wp);
         

@@ -26,7 +26,6 @@ public class MainMenuBackgroundLevel : ILevel, Updateable
 
     public void Load()
     {
-        var wp = this.wp;
         wp.FloorTiles.Clear();
         wp.StateManager.State.MapDimensions = Dimensions;
 
@@ -36,8 +35,7 @@ public class MainMenuBackgroundLevel : ILevel, Updateable
             wp.FloorTiles.Add(new GridPosition(x, y), FloorType.Sand);
         }
 
-        var ll = new LevelLoader(wp);
-        ll.LoadLevel(1);
+        new LevelLoader(wp).LoadLevel(1);
         BrivaRix.Scripts.TalderioPlayground.DoStuff(wp);
 
         if (wp.Camera is TopDownCamera tdc)
