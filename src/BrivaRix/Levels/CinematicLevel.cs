@@ -1460,7 +1460,7 @@ public class CinematicLevel : ILevel, Updateable
 
         new LevelLoader(wp).LoadLevel(1);
         
-        TalderioPlayground.DoStuff(wp);
+        TalderioPlayground.CreateScenery(wp);
         
         for (var i = 0; i < 100; i++)
         {

@@ -32,7 +32,7 @@ namespace BrivaRix.Scripts
 
        
 
-        public static void DoStuff(WorldProvider worldProvider)
+        public static void CreateScenery(WorldProvider worldProvider)
         {
 
             var wp = worldProvider;
