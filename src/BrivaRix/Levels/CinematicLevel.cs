@@ -1460,7 +1460,7 @@ public class CinematicLevel : ILevel, Updateable
 
         new LevelLoader(wp).LoadLevel(1);
         
-        TalderioPlayground.CreateScenery(wp);
+        Scenery.CreateScenery(wp);
         
         for (var i = 0; i < 100; i++)
         {

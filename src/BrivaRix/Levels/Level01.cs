@@ -240,7 +240,7 @@ public class Level01 : WaveLevel
     protected override void LoadModels()
     {
         new LevelLoader(wp).LoadLevel(1);
-        TalderioPlayground.CreateScenery(wp);
+        Scenery.CreateScenery(wp);
     }
 
     public override int InitialCurrency => 30;

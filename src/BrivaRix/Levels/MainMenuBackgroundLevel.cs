@@ -36,7 +36,7 @@ public class MainMenuBackgroundLevel : ILevel, Updateable
         }
 
         new LevelLoader(wp).LoadLevel(1);
-        BrivaRix.Scripts.TalderioPlayground.CreateScenery(wp);
+        BrivaRix.Scripts.Scenery.CreateScenery(wp);
 
         if (wp.Camera is TopDownCamera tdc)
         {

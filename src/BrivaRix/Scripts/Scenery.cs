@@ -9,7 +9,7 @@ using System;
 
 namespace BrivaRix.Scripts
 {
-    public class TalderioPlayground
+    public class Scenery
     {
 
         public static void CreateTorch(WorldProvider worldProvider, Vector3 position)
