@@ -9,7 +9,7 @@ namespace BrivaRix
             return Vector3.Normalize(to - from);
         }
 
-        public static (float, Vector3) GetDistanceAndVelocity(Vector3 from, Vector3 to, float phi = 0.7853981638f)
+        public static (float, Vector3) GetDistanceAndVelocity(Vector3 from, Vector3 to, float phi = MathHelper.PiOver4)
         {
             float distance = Vector3.Distance(from, to);
             double theta = System.Math.Atan2((double)(to.Z - from.Z), (double)(to.X - from.X));
@@ -39,7 +39,7 @@ namespace BrivaRix
         /// <param name="maxSpeed"></param>
         /// <param name="phi"></param>
         /// <returns></returns>
-        public static (Quaternion, Vector3) GetRequiredThrowAngleAndVelocity(Vector3 from, Vector3 to, float distanceDampen = 1f, float maxSpeed = 10000f, float phi = 0.7853981638f)
+        public static (Quaternion, Vector3) GetRequiredThrowAngleAndVelocity(Vector3 from, Vector3 to, float distanceDampen = 1f, float maxSpeed = 10000f, float phi = MathHelper.PiOver4)
         {   
             float distance = Vector2.Distance(new Vector2(from.X, from.Z), new Vector2(to.X, to.Z));
             distance *= distanceDampen;
