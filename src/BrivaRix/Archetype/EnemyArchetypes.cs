@@ -18,5 +18,4 @@ public enum EnemyArchetypeType
     Splitter,
     GiorgoLaBomba,
     Seahorse,
-    EvlalixLaBomba = GiorgoLaBomba,
 }

@@ -112,32 +112,32 @@ public class Level01 : WaveLevel
         Wave();
         Spawn(EnemyArchetypeType.Crab);
         Sleep(5);
-        Spawn(EnemyArchetypeType.EvlalixLaBomba);
+        Spawn(EnemyArchetypeType.GiorgoLaBomba);
 
 
 
         Wave();
         Spawn(EnemyArchetypeType.Crab);
-        Spawn(EnemyArchetypeType.EvlalixLaBomba, 2);
+        Spawn(EnemyArchetypeType.GiorgoLaBomba, 2);
         Sleep(5);
-        Spawn(EnemyArchetypeType.EvlalixLaBomba, 2);
+        Spawn(EnemyArchetypeType.GiorgoLaBomba, 2);
 
         Unlock("Grenade");
         reward = 15;
 
         Wave();
         Spawn(EnemyArchetypeType.Crab);
-        Spawn(EnemyArchetypeType.EvlalixLaBomba, 2);
+        Spawn(EnemyArchetypeType.GiorgoLaBomba, 2);
         Sleep(5);
-        Spawn(EnemyArchetypeType.EvlalixLaBomba, 2);
+        Spawn(EnemyArchetypeType.GiorgoLaBomba, 2);
         Sleep(5);
-        Spawn(EnemyArchetypeType.EvlalixLaBomba, 2);
+        Spawn(EnemyArchetypeType.GiorgoLaBomba, 2);
         Sleep(5);
         Spawn(EnemyArchetypeType.Crab, 2);
         Sleep(5);
 
         Wave();
-        Spawn(EnemyArchetypeType.EvlalixLaBomba, 4);
+        Spawn(EnemyArchetypeType.GiorgoLaBomba, 4);
         Sleep(5);
         Spawn(EnemyArchetypeType.Crab, 3);
         Sleep(5);
@@ -149,7 +149,7 @@ public class Level01 : WaveLevel
         Wave();
         for (int i = 0; i < 5; ++i)
         {
-            Spawn(EnemyArchetypeType.EvlalixLaBomba, 4);
+            Spawn(EnemyArchetypeType.GiorgoLaBomba, 4);
             Sleep(5);
         }
         Spawn(EnemyArchetypeType.Crab, 4);
@@ -179,7 +179,7 @@ public class Level01 : WaveLevel
         for (int i = 0; i < 10; ++i)
         {
             Spawn(EnemyArchetypeType.Seahorse, 3);
-            Spawn(EnemyArchetypeType.EvlalixLaBomba, 1);
+            Spawn(EnemyArchetypeType.GiorgoLaBomba, 1);
             Sleep(2);
         }
         Wave();
