@@ -43,7 +43,7 @@ namespace BrivaRix.Inventory {
 
         public void Trigger(GameTime gameTime, Vector3 playerPosition, Vector3 cursorPosition) {
             const float range = 20f;
-            void fv(Entity me, ref Player p, ref FlameThrower ft) {
+            void StartFiring(Entity me, ref Player p, ref FlameThrower ft) {
                 var direction = (cursorPosition - playerPosition);
                 if (direction.Length() >= range) {
                     direction.Normalize();
@@ -53,7 +53,7 @@ namespace BrivaRix.Inventory {
                 ft.RemainingFiringMillis = 100;
             }
             wp.World.Add<FlameThrower>(new QueryDescription().WithAll<Player>().WithNone<FlameThrower>(), new FlameThrower());
-            wp.World.Query(new QueryDescription().WithAll<Player, FlameThrower>(), (Entity me, ref Player p, ref FlameThrower ft) => fv(me, ref p, ref ft));
+            wp.World.Query(new QueryDescription().WithAll<Player, FlameThrower>(), (Entity me, ref Player p, ref FlameThrower ft) => StartFiring(me, ref p, ref ft));
         }
 
         public void OnPress(GameTime gameTime, Vector3 playerPosition, Vector3 cursorPosition, float pressedSince) {
@@ -64,10 +64,10 @@ namespace BrivaRix.Inventory {
         }
 
         public void Untrigger(GameTime gameTime, Vector3 playerPosition, Vector3 cursorPosition) {
-            static void fu(Entity me, ref Player p, ref FlameThrower ft) {
+            static void StopFiring(Entity me, ref Player p, ref FlameThrower ft) {
                 ft.RemainingFiringMillis = 0;
             }
-            wp.World.Query(new QueryDescription().WithAll<Player, FlameThrower>(), (Entity me, ref Player p, ref FlameThrower ft) => fu(me, ref p, ref ft));
+            wp.World.Query(new QueryDescription().WithAll<Player, FlameThrower>(), (Entity me, ref Player p, ref FlameThrower ft) => StopFiring(me, ref p, ref ft));
         }
 
         public void LoadContent(ContentManager cm) {
