@@ -41,8 +41,8 @@ namespace BrivaRix.Inventory {
             int buildCost = _config.BuildCost;
             if (wp.StateManager.State.BuildResources >= buildCost || wp.Config.GetValue<bool>("Debug:AllowResourceDebt")) {
                 GridPosition position = wp.Camera.GetMouseWorldGridPosition();
-                var hasFloorTile = wp.FloorTiles.GetValueOrDefault(position, FloorType.None);
-                if (!hasFloorTile.IsBuildable()) {
+                var floorType = wp.FloorTiles.GetValueOrDefault(position, FloorType.None);
+                if (!floorType.IsBuildable()) {
                     return;
                 }
                 if (wp.OccupiedByPlayerStructure(position)) {

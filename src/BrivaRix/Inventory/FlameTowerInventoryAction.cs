@@ -37,8 +37,8 @@ namespace BrivaRix.Inventory {
         public void Trigger(GameTime gameTime, Microsoft.Xna.Framework.Vector3 playerPosition, Microsoft.Xna.Framework.Vector3 cursorPosition) {
             if (wp.StateManager.State.BuildResources >= _config.BuildCost || wp.Config.GetValue<bool>("Debug:AllowResourceDebt")) {
                 GridPosition position = wp.Camera.GetMouseWorldGridPosition();
-                var hasFloorTile = wp.FloorTiles.GetValueOrDefault(position, FloorType.None);
-                if (!hasFloorTile.IsBuildable()) {
+                var floorType = wp.FloorTiles.GetValueOrDefault(position, FloorType.None);
+                if (!floorType.IsBuildable()) {
                     return;
                 }
                 if (wp.OccupiedByPlayerStructure(position)) {
