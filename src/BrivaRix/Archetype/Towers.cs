@@ -22,7 +22,7 @@ public class TowerArchetype : Loadable
 
     public void CreateTurret(GridPosition pos, int cost)
     {
-        var stats = wp.StateManager.State.Stats.TowerStats(0);
+        var stats = wp.StateManager.State.Stats.TowerStats((int)StructureData.Type.Turret);
 
         var world = wp.World;
         var entity = world.Create(

@@ -17,7 +17,7 @@ public class TowerDamageUprade : BaseUpgrade, IUnlockable, Loadable
 
     public void Unlock(Stats stats)
     {
-        stats.DefensiveStructuresSettings.Configurations.Single(i => i.TypeId == 0).AttackStrength += INCREASE;
+        stats.DefensiveStructuresSettings.Configurations.Single(i => i.TypeId == (int)StructureData.Type.Turret).AttackStrength += INCREASE;
     }
 
     public override List<string> Prerequisites()

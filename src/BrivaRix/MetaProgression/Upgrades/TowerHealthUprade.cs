@@ -17,7 +17,7 @@ public class TowerHealthUprade : BaseUpgrade, IUnlockable, Loadable
 
     public void Unlock(Stats stats)
     {
-        stats.DefensiveStructuresSettings.Configurations.Single(i => i.TypeId == 0).Health += INCREASE;
+        stats.DefensiveStructuresSettings.Configurations.Single(i => i.TypeId == (int)StructureData.Type.Turret).Health += INCREASE;
     }
 
     public override List<string> Prerequisites()

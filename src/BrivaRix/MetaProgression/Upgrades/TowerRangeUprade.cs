@@ -17,7 +17,7 @@ public class TowerRangeUprade : BaseUpgrade, IUnlockable, Loadable
 
     public void Unlock(Stats stats)
     {
-        stats.DefensiveStructuresSettings.Configurations.Single(i => i.TypeId == 0).AttackRange += INCREASE;
+        stats.DefensiveStructuresSettings.Configurations.Single(i => i.TypeId == (int)StructureData.Type.Turret).AttackRange += INCREASE;
     }
 
     public override List<string> Prerequisites()
