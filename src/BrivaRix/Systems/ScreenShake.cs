@@ -11,7 +11,7 @@ namespace BrivaRix.Systems;
 
 public class ScreenShake : Updateable
 {
-	WorldProvider hp;
+	WorldProvider wp;
 
 
 	private const float FALLOFF = 0.02f;
@@ -22,15 +22,15 @@ public class ScreenShake : Updateable
 
 	public ScreenShake(WorldProvider wp)
 	{
-		hp = wp;
+		this.wp = wp;
 		offset = Vector3.Zero;
-		multiplier = hp.Config.GetValue<float>("Game:ScreenShake");
+		multiplier = wp.Config.GetValue<float>("Game:ScreenShake");
 		rand = new Random();
 	}
 
 	public void ShakeIt(Vector3 pos, float strength)
 	{
-		Vector3 playerPos = hp.Util.Positions.Player.ToVector3();
+		Vector3 playerPos = wp.Util.Positions.Player.ToVector3();
 		float distance = Vector3.Distance(pos, playerPos);
 		distance = MathF.Max(3.0f, distance);
 		shake += multiplier * strength / distance;

@@ -9,7 +9,7 @@ namespace BrivaRix.Systems.Enemies;
 
 public class CrabLegSystem : Updateable
 {
-    private WorldProvider jk;
+    private WorldProvider wp;
 
     private const float RAD_PER_SECOND = 7f;
     private const float MAX_ANGLE = 0.47123894f;
@@ -19,7 +19,7 @@ public class CrabLegSystem : Updateable
 
     public CrabLegSystem(WorldProvider wp)
     {
-        jk = wp;
+        this.wp = wp;
     }
 
     private float NormalizeAngle(float angle)
@@ -42,12 +42,12 @@ public class CrabLegSystem : Updateable
         float dt = gameTime.GetDeltaTime();
         float maxDeltaAngle = RAD_PER_SECOND * dt;
 
-        jk.World.Query(new QueryDescription().WithAll<CrabBrain>(), static (Entity e, ref CrabBrain b) =>
+        wp.World.Query(new QueryDescription().WithAll<CrabBrain>(), static (Entity e, ref CrabBrain b) =>
         {
             b.FramesSinceLegMove++;
         });
 
-        jk.World.Query(new QueryDescription().WithAll<CrabLeg, Parent, Transform, ComputedTransform>(),
+        wp.World.Query(new QueryDescription().WithAll<CrabLeg, Parent, Transform, ComputedTransform>(),
             (Entity e, ref CrabLeg leg, ref Parent p, ref Transform tf, ref ComputedTransform ctf) =>
             {
                 // Compute the target point of the leg

@@ -10,16 +10,16 @@ namespace BrivaRix.Systems.Enemies;
 
 public class EnemyBrain1 : EnemyBrainBase
 {
-    private WorldProvider jl;
+    private WorldProvider wp;
 
     public EnemyBrain1(WorldProvider wp) : base(wp)
     {
-        jl = wp;
+        this.wp = wp;
     }
 
     protected override void DecideBadness(int[,] badness)
     {
-        jl.World.Query(
+        wp.World.Query(
             new QueryDescription().WithAll<PlayerStructure, GridPosition, Health>(),
             (Entity entity, ref PlayerStructure structure, ref GridPosition position, ref Health health) =>
             {
@@ -28,10 +28,10 @@ public class EnemyBrain1 : EnemyBrainBase
                 badness[position.X, position.Y] += 2 * health.Current;
             });
 
-        int r = jl.StateManager.State.Stats.SimpleTurretStats().AttackRange;
-        int strength = jl.StateManager.State.Stats.SimpleTurretStats().AttackStrength;
+        int r = wp.StateManager.State.Stats.SimpleTurretStats().AttackRange;
+        int strength = wp.StateManager.State.Stats.SimpleTurretStats().AttackStrength;
 
-        jl.World.Query(
+        wp.World.Query(
             new QueryDescription().WithAll<TurretIntent, GridPosition>().WithNone<Dead>(),
             (Entity entity, ref TurretIntent a, ref GridPosition pos) =>
             {
