@@ -31,7 +31,7 @@ public class AnimationManager : Loadable, Updateable
     public AnimationManager(WorldProvider wp)
     {
         this.wp = wp;
-        cmd = new(128);
+        cmd = new(Core.BufferSize);
     }
 
     public void LoadContent(Microsoft.Xna.Framework.Content.ContentManager Content)

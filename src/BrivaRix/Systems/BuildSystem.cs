@@ -11,7 +11,7 @@ public class BuildSystem : Updateable
     public BuildSystem(WorldProvider wp)
     {
         this.wp = wp;
-        this.cmd = new CommandBuffer(128);
+        this.cmd = new CommandBuffer(Core.BufferSize);
     }
 
     public void Update(GameTime gameTime)

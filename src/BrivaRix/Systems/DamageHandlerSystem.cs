@@ -31,7 +31,7 @@ public class DamageHandlerSystem : Updateable
     {
         this.wp = wp;
 
-        cmd = new(128);
+        cmd = new(Core.BufferSize);
     }
 
     public void Update(GameTime gt)

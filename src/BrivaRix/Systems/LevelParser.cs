@@ -67,7 +67,7 @@ public class LevelParser
 	}
 	public static void ClearWorld(WorldProvider wp)
 	{
-		var cmd = new Arch.Buffer.CommandBuffer(128);
+		var cmd = new Arch.Buffer.CommandBuffer(Core.BufferSize);
 
 		QueryDescription queryStructures = new QueryDescription().WithAll<PlayerStructure>();
 		wp.World.Query(

@@ -9,7 +9,7 @@ public class StateManager
     public StateManager(Microsoft.Extensions.Configuration.IConfiguration configuration, WorldProvider worldProvider, int mapWidth, int mapHeight)
     {
         wp = worldProvider;
-        _cmd = new Arch.Buffer.CommandBuffer(128);
+        _cmd = new Arch.Buffer.CommandBuffer(Core.BufferSize);
         _config = configuration;
 
         State = new State(configuration);

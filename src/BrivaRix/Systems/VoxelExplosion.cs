@@ -19,7 +19,7 @@ public class VoxelExplosion : Updateable
     public VoxelExplosion(WorldProvider wp)
     {
         this.wp = wp;
-        this.cmd = new CommandBuffer(128);
+        this.cmd = new CommandBuffer(Core.BufferSize);
     }
     
     public void Update(GameTime gt)

@@ -18,7 +18,7 @@ namespace BrivaRix.Systems.Hitpoints
         public HealthBarSystem(WorldProvider wp)
         {
             _wp = wp;
-            cmd = new CommandBuffer(128);
+            cmd = new CommandBuffer(Core.BufferSize);
         }
 
         public void Update(GameTime gameTime)

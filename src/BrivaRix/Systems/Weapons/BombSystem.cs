@@ -21,7 +21,7 @@ public class BombSystem : Updateable {
 	public BombSystem(WorldProvider wp) {
 		this.wp = wp;
 		explosions = new();
-		cmd = new CommandBuffer(128);
+		cmd = new CommandBuffer(Core.BufferSize);
 	}
 
 	private bool CanDamage(Entity entity, DamageTargetType targetType) {

@@ -24,7 +24,7 @@ public class ProjectileSystem : Updateable
     {
         this.wp = wp;
         explosions = new List<(Vector3, Bomb, DamageTargetType)>();
-        cmd = new Arch.Buffer.CommandBuffer(128);
+        cmd = new Arch.Buffer.CommandBuffer(Core.BufferSize);
     }
 
     private bool CanDamage(Entity entity, DamageTargetType targetType)

@@ -19,7 +19,7 @@ public class SlimeNadeSystem : Updateable
     public SlimeNadeSystem(WorldProvider wp)
     {
         this.wp = wp;
-        cmd = new Arch.Buffer.CommandBuffer(128);
+        cmd = new Arch.Buffer.CommandBuffer(Core.BufferSize);
     }
 
     public void Update(GameTime gt)

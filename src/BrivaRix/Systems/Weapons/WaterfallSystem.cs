@@ -17,7 +17,7 @@ public partial class WaterfallSystem : Updateable {
 	private int counter = 0;
 	public WaterfallSystem(WorldProvider wp) {
 		this.wp = wp;
-		cmd = new CommandBuffer(128);
+		cmd = new CommandBuffer(Core.BufferSize);
 	}
 
 	public void Update(GameTime gt) {

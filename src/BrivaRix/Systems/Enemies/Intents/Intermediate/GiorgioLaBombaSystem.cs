@@ -19,7 +19,7 @@ namespace BrivaRix.Systems.Enemies.Intents.Intermediate
         public GiorgioLaBombaSystem(WorldProvider wp)
         {
             this.wp = wp;
-            cmd = new CommandBuffer(128);
+            cmd = new CommandBuffer(Core.BufferSize);
         }
 
         private void Walk(Entity entity, ref Enemy enemy, ref Transform tf, ref GiorgioLaBombaEnemy bke, ref HighLevelIntent hli, ref IntermediateLevelIntent ili, ref TimeAlive ta, GameTime gt)
