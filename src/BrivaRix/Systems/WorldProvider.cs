@@ -191,9 +191,9 @@ public class WorldProvider
         var particleConfig = Config.GetValue<Settings.ParticleCount>("Game:ParticleCount");
         int numParticles = particleConfig switch
         {
-            Settings.ParticleCount.Low => (int)(maxNumber / 8),
-            Settings.ParticleCount.Medium => (int)(maxNumber / 2),
-            Settings.ParticleCount.High => (int)maxNumber,
+            Settings.ParticleCount.Low => maxNumber / 8,
+            Settings.ParticleCount.Medium => maxNumber / 2,
+            Settings.ParticleCount.High => maxNumber,
             _ => throw new NotImplementedException()
         };
         return numParticles;

@@ -92,7 +92,7 @@ public class DrawMesh : Drawable, Loadable
         foreach (var cornerX in screenCornersX) {
             foreach (var cornerY in screenCornersY) {
                 var point = wp.Camera.ScreenToWorld(new Vector2(cornerX, cornerY));
-                var pointV3 = new Vector3((float)point.X, 0, point.Y);
+                var pointV3 = new Vector3(point.X, 0, point.Y);
 
                 var worldViewProj = lightView * lightProjection;
                 var shadowMapCoordinates = Vector3.Transform(pointV3, worldViewProj);
