@@ -43,7 +43,7 @@ public class LoadImageToWalls
                 {
                     Rgba32 pixel = image[x, y];
 
-                    var tilecolour = (r: pixel.R, g: pixel.G, y: pixel.B);
+                    var tilecolour = (r: pixel.R, g: pixel.G, b: pixel.B);
 
                     if (tilecolour is (0, 0, 0))
                     {

@@ -75,8 +75,8 @@ public class WorldProvider
         ) =>
         {
             var distance = Microsoft.Xna.Framework.Vector3.Distance(tf.Position, searchPos);
-            bool distfloat = distance < 2.5f;
-            if (health.Current > 0 && distfloat)
+            bool inRange = distance < 2.5f;
+            if (health.Current > 0 && inRange)
                 target = entity;
         });
         return target;
@@ -106,8 +106,8 @@ public class WorldProvider
         ) =>
         {
             var distance = Microsoft.Xna.Framework.Vector3.Distance(tf.Position, searchPos);
-            bool distfloat = distance < range;
-            if (health.Current > 0 && distfloat)
+            bool inRange = distance < range;
+            if (health.Current > 0 && inRange)
             {
                 target = entity;
                 targetPosition = tf.Position;

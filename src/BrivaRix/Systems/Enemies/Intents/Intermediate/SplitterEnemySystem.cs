@@ -18,7 +18,7 @@ public class SplitterEnemySystem : Updateable
         this.wp = wp;
     }
 
-    private void Walk(Entity entity, ref Enemy enemy, ref Transform tf, ref SplitterEnemy simpleEnemy,
+    private void Walk(Entity entity, ref Enemy enemy, ref Transform tf, ref SplitterEnemy splitterEnemy,
         ref HighLevelIntent hli, ref IntermediateLevelIntent ili, GameTime gt)
     {
         var pos = tf.Position;
