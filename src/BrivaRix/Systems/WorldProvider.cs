@@ -75,8 +75,8 @@ public class WorldProvider
         ) =>
         {
             var distance = Microsoft.Xna.Framework.Vector3.Distance(tf.Position, searchPos);
-            bool distfloat = distance < 2.5f;
-            if (health.Current > 0 && distfloat)
+            bool inRange = distance < 2.5f;
+            if (health.Current > 0 && inRange)
                 target = entity;
         });
         return target;
@@ -106,8 +106,8 @@ public class WorldProvider
         ) =>
         {
             var distance = Microsoft.Xna.Framework.Vector3.Distance(tf.Position, searchPos);
-            bool distfloat = distance < range;
-            if (health.Current > 0 && distfloat)
+            bool inRange = distance < range;
+            if (health.Current > 0 && inRange)
             {
                 target = entity;
                 targetPosition = tf.Position;
@@ -191,9 +191,9 @@ public class WorldProvider
         var particleConfig = Config.GetValue<Settings.ParticleCount>("Game:ParticleCount");
         int numParticles = particleConfig switch
         {
-            Settings.ParticleCount.Low => (int)(maxNumber / 8),
-            Settings.ParticleCount.Medium => (int)(maxNumber / 2),
-            Settings.ParticleCount.High => (int)maxNumber,
+            Settings.ParticleCount.Low => maxNumber / 8,
+            Settings.ParticleCount.Medium => maxNumber / 2,
+            Settings.ParticleCount.High => maxNumber,
             _ => throw new NotImplementedException()
         };
         return numParticles;
