@@ -189,7 +189,7 @@ namespace BrivaRix
 			AddSystem(new CrabLegSystem(worldProvider));
 
 			AddSystem(new LowLevelIntentSystem(worldProvider));
-			AddSystem(new TrallaleroTrallalaSystem(worldProvider));
+			AddSystem(new SharkFinSystem(worldProvider));
 			AddSystem(new BobSystem(worldProvider));
 			AddSystem(new TurretSystem(worldProvider));
 			AddSystem(new DrawHitpoints(worldProvider));

@@ -10,10 +10,10 @@ using Vector3 = Microsoft.Xna.Framework.Vector3;
 
 namespace BrivaRix.Systems;
 
-public class TrallaleroTrallalaSystem : Updateable
+public class SharkFinSystem : Updateable
 {
     private WorldProvider wp;
-    public TrallaleroTrallalaSystem(WorldProvider wp)
+    public SharkFinSystem(WorldProvider wp)
     {
         this.wp = wp;
     }
