@@ -103,15 +103,15 @@ public class TurretSystem : Updateable
         });
 
         var range2 = Math.Pow(stats.AttackRange, 2);
-        var ortalePrintsQuery = new QueryDescription()
+        var teneTurretQuery = new QueryDescription()
             .WithAll<GridPosition, TurretState, TeneTurretState>().WithNone<Dead>();
-        world.Query(in ortalePrintsQuery, (Entity e, ref GridPosition gp, ref TurretState ts, ref TeneTurretState tts) =>
+        world.Query(in teneTurretQuery, (Entity e, ref GridPosition gp, ref TurretState ts, ref TeneTurretState tts) =>
         {
             var tts2 = tts;
             var ts2 = ts;
             var gp2 = gp;
             Vector3 from = new Vector3(gp.X, 0, gp.Y);
-            void impressShot(Entity en, ref Enemy a, ref Transform tf)
+            void planTenetShot(Entity en, ref Enemy a, ref Transform tf)
             {
                 var pos = tf.Position;
 
@@ -142,7 +142,7 @@ public class TurretSystem : Updateable
                         Angle = angle,
                     };
 
-                    // only if the ortale print has "time" to reach the enemy
+                    // only if the tene turret has "time" to reach the enemy
                     if (!tts2.TryAddPlannedMovement(time, ts2, stats, turretSnap))
                         return;
                     
@@ -150,7 +150,7 @@ public class TurretSystem : Updateable
                 }
             }
             world.Query<Enemy, Transform>(new QueryDescription()
-                .WithAll<Enemy, Transform>().WithNone<Dead>(), impressShot);
+                .WithAll<Enemy, Transform>().WithNone<Dead>(), planTenetShot);
             
             // remove outdated data
             tts.Prune(time);
