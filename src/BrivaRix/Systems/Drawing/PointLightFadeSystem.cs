@@ -25,7 +25,7 @@ public class PointLightFadeSystem : Updateable
         {
             if (fade.FadeInTime >= time.Millis)
             {
-                var t = (time.Millis / (float) fade.FadeInTime);
+                var t = (time.Millis / fade.FadeInTime);
                 if (fade.AffectIntensity)
                 {
                     pl.LightIntensity = MathHelper.Lerp(0, fade.Intensity, t);
@@ -49,7 +49,7 @@ public class PointLightFadeSystem : Updateable
 
                 if (timeLeft <= fade.FadeOutTime)
                 {
-                    var t = (1 - (timeLeft) / (float) fade.FadeOutTime);
+                    var t = (1 - (timeLeft) / fade.FadeOutTime);
                     if (fade.AffectIntensity)
                     {
                         pl.LightIntensity = MathHelper.Lerp(fade.Intensity, 0, t);

@@ -131,7 +131,7 @@ public class TurretSystem : Updateable
                 {
                     delay = delay - remainder;
 
-                    var arrivalTime = (float)(time + delay); 
+                    var arrivalTime = time + delay; 
                     speed = distance / delay; 
                     
                     var angle = MathF.Atan2(pos.Z - from.Z, pos.X - from.X);
