@@ -134,14 +134,14 @@ public class DijkstraContinued : Updateable
             case TargetType.FindTower:
                 {
                     int minDist = int.MaxValue;
-                    foreach (var bla in distanceMap.Values)
+                    foreach (var towerDistance in distanceMap.Values)
                     {
-                        if (bla.Type == TargetType.FindPlayer || bla.Type == TargetType.FindCore) continue;
-                        int dist = bla.GetDistance(new GridPosition(from));
+                        if (towerDistance.Type == TargetType.FindPlayer || towerDistance.Type == TargetType.FindCore) continue;
+                        int dist = towerDistance.GetDistance(new GridPosition(from));
                         if (dist < minDist)
                         {
                             minDist = dist;
-                            data = bla;
+                            data = towerDistance;
                         }
                     }
                     break;
@@ -172,12 +172,12 @@ public class DijkstraContinued : Updateable
 
         //find among the potential locations around the current tile the lowest number   
 
-        int left = (int)Math.Round(from.X);
-        int right = (int)Math.Round(from.Z);
+        int tileX = (int)Math.Round(from.X);
+        int tileZ = (int)Math.Round(from.Z);
 
         int lowestNumber = int.MaxValue;
-        int bestX = left;
-        int bestZ = right;
+        int bestX = tileX;
+        int bestZ = tileZ;
 
         if (grid == null)
         {
@@ -186,9 +186,9 @@ public class DijkstraContinued : Updateable
         };
 
         //consider the grid around us
-        for (int x = left - radius; x <= left + radius; x++)
+        for (int x = tileX - radius; x <= tileX + radius; x++)
         {
-            for (int z = right - radius; z <= right + radius; z++)
+            for (int z = tileZ - radius; z <= tileZ + radius; z++)
             {
                 if (x < 0 || z < 0 || x >= grid.GetLength(0) || z >= grid.GetLength(1)) continue;
                 if (grid[x, z] < lowestNumber)
@@ -254,8 +254,8 @@ public class DijkstraContinued : Updateable
             for (int y = 0; y < gridWeights.GetLength(1); y++)
                 gridWeights[x, y] = 2;
 
-        var query2 = new QueryDescription().WithAll<PlayerStructure, GridPosition, Components.Hitpoints.Health>();
-        wp.World.Query(query2, (Entity e, ref PlayerStructure ps, ref GridPosition pos, ref Components.Hitpoints.Health he) =>
+        var structureQuery = new QueryDescription().WithAll<PlayerStructure, GridPosition, Components.Hitpoints.Health>();
+        wp.World.Query(structureQuery, (Entity e, ref PlayerStructure ps, ref GridPosition pos, ref Components.Hitpoints.Health he) =>
         {
             if (wp.StateManager.State.MapDimensions.Contains(pos))
             {
@@ -264,8 +264,8 @@ public class DijkstraContinued : Updateable
         });
 
         var stats = wp.StateManager.State.Stats.SimpleTurretStats();
-        var query3 = new QueryDescription().WithAll<TurretIntent, GridPosition>().WithNone<Components.Hitpoints.Dead>();
-        wp.World.Query(query3, (Entity e, ref TurretIntent a, ref GridPosition pos) =>
+        var turretQuery = new QueryDescription().WithAll<TurretIntent, GridPosition>().WithNone<Components.Hitpoints.Dead>();
+        wp.World.Query(turretQuery, (Entity e, ref TurretIntent a, ref GridPosition pos) =>
         {
             int range = stats.AttackRange;
             for (int x = pos.X - range; x <= pos.X + range; ++x)
