@@ -42,8 +42,8 @@ public class DrawShadow : Drawable, Loadable
 
         Vector3 target = new Vector3((float) wp.Util.Positions.Player.X, 0f, (float) wp.Util.Positions.Player.Y);
 
-        float left = 1f;
-        float right = 1f;
+        float width = 1f;
+        float height = 1f;
 
         const float LARGE_FAR = 400f;
         var lightView = Matrix.CreateLookAt(target - LARGE_FAR * .5f * lightDir, target, Vector3.Up);
@@ -68,12 +68,12 @@ public class DrawShadow : Drawable, Loadable
 
                 var transform = Vector3.Transform(wsPos, camTransform);
 
-                left  = MathF.Max(left, MathF.Abs(transform.X));
-                right = MathF.Max(right, MathF.Abs(transform.Y));
+                width  = MathF.Max(width, MathF.Abs(transform.X));
+                height = MathF.Max(height, MathF.Abs(transform.Y));
             }
         }
 
-        var lightProj = Matrix.CreateOrthographic(left, right, 0.1f, LARGE_FAR);
+        var lightProj = Matrix.CreateOrthographic(width, height, 0.1f, LARGE_FAR);
 
         shader.CurrentTechnique = shader.Techniques["Shadow"];
         shader.Parameters["LightDirection"].SetValue(lightDir);
