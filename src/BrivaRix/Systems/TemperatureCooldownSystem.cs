@@ -25,8 +25,8 @@ public class TemperatureCooldownSystem : Updateable
             {
                 return;
             }
-            float deadAt = (float)(ta.Millis - tc.CooldownTimeInMs) / (float)(tod.DeadAt - tc.CooldownTimeInMs);
-            mc.EmissiveIntensity = MathHelper.Lerp(tc.InitialEmission, 0, deadAt);
+            float progress = (float)(ta.Millis - tc.CooldownTimeInMs) / (float)(tod.DeadAt - tc.CooldownTimeInMs);
+            mc.EmissiveIntensity = MathHelper.Lerp(tc.InitialEmission, 0, progress);
         });
     }
 }

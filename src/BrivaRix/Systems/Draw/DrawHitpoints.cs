@@ -59,7 +59,7 @@ public class DrawHitpoints : Drawable, Loadable
 
         world.Query(hitpointQuery2,
             (Entity entity, ref Hitpoint hitpoint, ref TimeAlive ta, ref TimeOfDeath ttl,
-                ref Transform gp) =>
+                ref Transform tf) =>
             {
                 var timeLeft = ttl.DeadAt - ta.Millis;
                 if (timeLeft <= 0)
@@ -69,7 +69,7 @@ public class DrawHitpoints : Drawable, Loadable
 
                 float percent = timeLeft / (float) ttl.DeadAt;
 
-                var screenPos = cam.WorldToScreen(new Vector2(gp.Position.X, gp.Position.Z) +
+                var screenPos = cam.WorldToScreen(new Vector2(tf.Position.X, tf.Position.Z) +
                                                   new Vector2(0, -(1f - percent) * 5f));
 
                 sb.DrawString(

@@ -211,12 +211,12 @@ public class TurretSystem : Updateable
             });
 
         var electroQuery = new QueryDescription().WithAll<Transform, ElectricTurretState, TurretState>().WithNone<Dead>();
-        world.Query(in electroQuery, (Entity e, ref Transform gp, ref ElectricTurretState s, ref TurretState ts) =>
+        world.Query(in electroQuery, (Entity e, ref Transform tf, ref ElectricTurretState s, ref TurretState ts) =>
         {
             s.AttackCooldown.Reduce(dt);
             if (s.AttackCooldown.TryReset())
             {
-                wp.Archetype.ElectricArc.Create(e, new(gp.Position.X,0, gp.Position.Z), stats.AttackStrength, stats.AttackRange);
+                wp.Archetype.ElectricArc.Create(e, new(tf.Position.X,0, tf.Position.Z), stats.AttackStrength, stats.AttackRange);
             }
         });
 
