@@ -37,7 +37,7 @@ public class DeathSystem : Updateable
     public DeathSystem(WorldProvider wp)
     {
         this.wp = wp;
-        cmd = new CommandBuffer(128);
+        cmd = new CommandBuffer(Core.BufferSize);
     }
 
     void CreateParticles(int amount, World world, Transform tf, Color minColor, Color maxColor, int minSpeed = 2, int maxSpeed = 10, int minSize = 1, int maxSize = 5, int aliveInMs = 5000, float scaleMultiplier = 0.05f)

@@ -19,7 +19,7 @@ public class ImplosionSystem : Updateable
     public ImplosionSystem(WorldProvider wp)
     {
         this.wp = wp;
-        cmd = new CommandBuffer(128);
+        cmd = new CommandBuffer(Core.BufferSize);
     }
 
     public void Update(GameTime gt)

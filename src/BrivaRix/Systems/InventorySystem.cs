@@ -23,7 +23,7 @@ public class InventorySystem : Updateable, Drawable
     public InventorySystem(WorldProvider wp)
     {
         this.wp = wp;
-        _cmd = new CommandBuffer(128);
+        _cmd = new CommandBuffer(Core.BufferSize);
     }
 
     public void Draw(GameTime gameTime)

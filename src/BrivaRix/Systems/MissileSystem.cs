@@ -21,7 +21,7 @@ public class MissileSystem : Updateable
     public MissileSystem(WorldProvider wp)
     {
         this.wp = wp;
-        cmd = new CommandBuffer(128);
+        cmd = new CommandBuffer(Core.BufferSize);
     }
 
     public void Update(GameTime gt)

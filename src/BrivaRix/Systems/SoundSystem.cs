@@ -19,7 +19,7 @@ public class SoundSystem : Loadable, Updateable, Drawable
     public SoundSystem(WorldProvider wp)
     {
         this.wp = wp;
-        this.cmd = new CommandBuffer(128);
+        this.cmd = new CommandBuffer(Core.BufferSize);
         this.listener = new AudioListener();
     }
     

@@ -21,7 +21,7 @@ public class StupidDuckTapeBugFixSystem : Updateable
     public StupidDuckTapeBugFixSystem(WorldProvider wp)
     {
         this.wp = wp;
-        cmd = new CommandBuffer(128);
+        cmd = new CommandBuffer(Core.BufferSize);
     }
 
     private void Clamp(ref float coord, ref float speed, float size)

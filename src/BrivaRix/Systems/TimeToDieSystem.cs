@@ -23,7 +23,7 @@ public class TimeToDieSystem : Updateable
     public TimeToDieSystem(WorldProvider wp)
     {
         this.wp = wp;
-        cmd = new CommandBuffer(128);
+        cmd = new CommandBuffer(Core.BufferSize);
     }
 
     public void Update(GameTime gt)

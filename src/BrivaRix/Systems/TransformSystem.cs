@@ -15,7 +15,7 @@ public class TransformSystem : Updateable
     public TransformSystem(WorldProvider wp)
     {
         this.wp = wp;
-        cmd = new CommandBuffer(128);
+        cmd = new CommandBuffer(Core.BufferSize);
     }
 
     private (bool valid, Matrix mat) ComputeTransform(Entity e)

@@ -17,7 +17,7 @@ namespace BrivaRix.Systems.Hitpoints
         public Coroner(WorldProvider wp)
         {
             this.wp = wp;
-            this.cmd = new CommandBuffer(128);
+            this.cmd = new CommandBuffer(Core.BufferSize);
         }
 
         public void Update(GameTime gt)

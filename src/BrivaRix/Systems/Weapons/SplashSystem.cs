@@ -23,7 +23,7 @@ public class SplashSystem : Updateable {
 	public void Update(GameTime gt) {
 		if (waterGrid is null && wp.FloorTiles != null && wp.FloorTiles.Count > 0) {
 			waterGrid = new bool[wp.StateManager.State.MapDimensions.Width * wp.StateManager.State.MapDimensions.Height];
-			cmd = new(128); 
+			cmd = new(Core.BufferSize); 
 
 			var queue = wp.FloorTiles
 				.Where(i => i.Value == FloorType.Water)

@@ -24,7 +24,7 @@ public partial class WallMeshSystem : Loadable, Updateable
     public WallMeshSystem(WorldProvider wp)
     {
         this.wp = wp;
-        cmd = new(128);
+        cmd = new(Core.BufferSize);
     }
 
     private CommandBuffer cmd;
