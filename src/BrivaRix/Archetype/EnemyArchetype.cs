@@ -28,7 +28,7 @@ namespace BrivaRix.Archetype
         public EnemyArchetype(WorldProvider wp)
         {
             this.wp = wp;
-            this.cmd = new CommandBuffer(128);
+            this.cmd = new CommandBuffer(Core.BufferSize);
             this.rng = new Random();
         }
 

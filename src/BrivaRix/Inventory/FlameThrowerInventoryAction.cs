@@ -21,7 +21,7 @@ namespace BrivaRix.Inventory {
         private FlameThrowerActionConfiguration _config => wp.StateManager.State.Stats.FlameThrowerActionConfiguration;
         public FlameThrowerInventoryAction(WorldProvider wp) {
             this.wp = wp;
-            cmd = new(128);
+            cmd = new(Core.BufferSize);
         }
 
         public Texture2D Sprite => _sprite;

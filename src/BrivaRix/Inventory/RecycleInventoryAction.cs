@@ -24,7 +24,7 @@ public class RecycleInventoryAction : InventoryAction, Loadable
 
     private InventoryActionType _type = InventoryActionType.Build;
 
-    private CommandBuffer cmd = new CommandBuffer(128);
+    private CommandBuffer cmd = new CommandBuffer(Core.BufferSize);
 
     private Texture2D _sprite;
 
